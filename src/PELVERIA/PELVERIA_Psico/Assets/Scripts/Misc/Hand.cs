@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Hand
+{
+    private void Start()
+    {
+
+    }
+
+    private void Update()
+    {
+
+    }
+}
