@@ -270,7 +270,7 @@ public class GlobalManager : MonoBehaviour
             // Read the matches limit from the file.
             try
             {
-                System.IO.TextReader file = new System.IO.StreamReader(Application.dataPath + "\\e.txt");
+                System.IO.TextReader file = new System.IO.StreamReader(Application.dataPath + "/e.txt");
                 if (file != null)
                 {
                     int fileRead = int.Parse(file.ReadLine());
@@ -927,7 +927,7 @@ public class GlobalManager : MonoBehaviour
 
         if(!BETsJSON.Equals("{}"))
         {
-            Dictionary<string, string> bets = SBJB2TEUtils.JSONObjectToKeyValuePair(BETsJSON);
+            List<KeyValuePair<string, string>> bets = SBJB2TEUtils.JSONObjectToKeyValuePair(BETsJSON);
 
             foreach(var bet in bets)
             {
@@ -944,7 +944,7 @@ public class GlobalManager : MonoBehaviour
 
         if(!playerCoinsJSON.Equals("{}"))
         {
-            Dictionary<string, string> coins = SBJB2TEUtils.JSONObjectToKeyValuePair(playerCoinsJSON);
+            List<KeyValuePair<string, string>> coins = SBJB2TEUtils.JSONObjectToKeyValuePair(playerCoinsJSON);
 
             foreach(var coin in coins)
             {
@@ -965,7 +965,7 @@ public class GlobalManager : MonoBehaviour
         string playerInsuranceJSON = ((GSData)_matchDataJSON.BaseData["playerInsurance"]).JSON;
         if(!playerInsuranceJSON.Equals("{}"))
         {
-            Dictionary<string, string> playerInsurance = SBJB2TEUtils.JSONObjectToKeyValuePair(playerInsuranceJSON);
+            List<KeyValuePair<string, string>> playerInsurance = SBJB2TEUtils.JSONObjectToKeyValuePair(playerInsuranceJSON);
 
             foreach(var insurance in playerInsurance)
             {
@@ -996,7 +996,7 @@ public class GlobalManager : MonoBehaviour
 
     void AddPlayerCards(string _JSONCards, bool _bMainHand)
     {
-        Dictionary<string, string> playerCards = SBJB2TEUtils.JSONObjectToKeyValuePair(_JSONCards);
+        List<KeyValuePair<string, string>> playerCards = SBJB2TEUtils.JSONObjectToKeyValuePair(_JSONCards);
         foreach(var playerCard in playerCards)
         {
             Player player = m_OnlineMatch.GetPlayerByUserID(playerCard.Key);

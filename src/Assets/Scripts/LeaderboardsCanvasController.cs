@@ -35,7 +35,7 @@ public class LeaderboardsCanvasController : MonoBehaviour
 	private float m_fTabScrollStep = 0.0f;
 	private float m_fTabScrollSpeed = 0.0f;
 	private float m_fTabScrollTimer = 0.0f;
-	private SBJB2TELeaderboards m_kCurrentLeaderboard = null;
+	private SBJB2TELeaderboards m_kCurrentLeaderboard = SBJB2TELeaderboards.UNKNOWN;
 	
 	private bool m_bFirstTime = true;
 	

@@ -91,7 +91,7 @@ public class EventModeEndingMenu : MonoBehaviour
 		{
 			try
 			{
-                System.IO.TextWriter txtWtr = new System.IO.StreamWriter(Application.dataPath + "\\emails.txt", true);
+                System.IO.TextWriter txtWtr = new System.IO.StreamWriter(Application.dataPath + "/emails.txt", true);
                 if (txtWtr != null)
                 {
                     txtWtr.WriteLine(m_emailText.text);

@@ -184,39 +184,39 @@ public class OptionsMenu : MonoBehaviour
             {
                 case "Group_Language":
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(isControllerEnabled);
                     break;
                 case "Group_MusicVolume":
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(isControllerEnabled);
                     break;
                 case "Group_FXVolume":
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(isControllerEnabled);
                     break;
                 case "Group_Resolution":
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(isControllerEnabled);
                     break;
                 case "Group_FullScreen":
                     AcceptImageGO.SetActive(isControllerEnabled);
                     if (isControllerEnabled == true)
-                        AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualShow();
+                        AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualShow();
                     else
-                        AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                        AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     break;
                 case "Group_ResetProgress":
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(false);
                     break;
                 default:
                     AcceptImageGO.SetActive(false);
-                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>().ManualHide();
+                    AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
                     LeftRightImageGO.SetActive(false);
                     break;
             }
@@ -744,7 +744,7 @@ public class OptionsMenu : MonoBehaviour
 	
 	private void OnMenuButtonPopup(PopupWindowAnswer _answer)
 	{
-        GlobalManager.Instance.ClosePopupWindow("ASK_RETURN_TO_MENU_MESSAGE");
+        GlobalManager.Instance.ClosePopupWindow("ASK_RETURN_TO_OPTIONS_MESSAGE");
         if (_answer == PopupWindowAnswer.ACCEPT)
 		{
 			ApplyChanges();

@@ -634,7 +634,7 @@ public class PlayerCanvasController : MonoBehaviour {
 		if (GlobalManager.isLoaded && GlobalManager.Instance.CurrentMatch != null &&
 		    GlobalManager.Instance.CurrentMatch.MatchState == SBJB2TEMatchState.SHOWING_DEALER_CARDS) {
 			LeanForwardAnimation(CardsAParentGO);
-			LeanForwardAnimation(CardsAParentGO);
+			LeanForwardAnimation(CardsBParentGO);
 		}
 		
 		UpdateFlag();

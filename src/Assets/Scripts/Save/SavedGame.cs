@@ -52,7 +52,7 @@ public class SavedGame
             SBJB2TECharacters eChar = (SBJB2TECharacters)i;
 
             // Skip invalid characters
-            if (eChar == MySinglePlayerCharacter || eChar == SBJB2TECharacters.BEN || eChar == SBJB2TECharacters.PAULO)
+            if (eChar == MySinglePlayerCharacter || eChar == SBJB2TECharacters.TONY || eChar == SBJB2TECharacters.PAULO)
             {
                 continue;
             }
@@ -175,7 +175,7 @@ public class SavedGame
 
     public bool IsCharacterUnlocked(SBJB2TECharacters _character)
     {
-        if (_character != SBJB2TECharacters.BEN && _character != SBJB2TECharacters.PAULO)
+        if (_character != SBJB2TECharacters.TONY && _character != SBJB2TECharacters.PAULO)
         {
             return true;
         }

@@ -98,7 +98,7 @@ public class SoundManager : MonoBehaviour
 		return PlaySound(_soundSource, _strAudioClipName, _bLoop, 0, 1.0f, _bIsMusic);
 	}
 
-	public bool PlaySound(SoundSource _soundSource, AudioClip _audioClip, bool _bLoop, bool _bIsMusic = false)
+	public bool PlaySound(SoundSource _soundSource, AudioClip _audioClip, bool _bLoop = false, bool _bIsMusic = false)
 	{
 		return PlaySound(_soundSource, _audioClip, _bLoop, 0, 1.0f, _bIsMusic);
 	}

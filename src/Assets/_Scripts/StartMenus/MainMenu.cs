@@ -96,7 +96,7 @@ public class MainMenu : MonoBehaviour
 		
 		if ( focusedButton != null )
 		{
-			focusedButton.GetComponentInChildren<Text>().color = Color.white;
+			focusedButton.GetComponentInChildren<Text>(true).color = Color.white;
 			focusedButton = null;
 		}
 	}
@@ -537,7 +537,7 @@ public class MainMenu : MonoBehaviour
 
 		if ( focusedButton != null )
 		{
-			focusedButton.GetComponentInChildren<Text>().color = Color.white;
+			focusedButton.GetComponentInChildren<Text>(true).color = Color.white;
 			focusedButton = null;
 		}
 		currentButtons = _nextButtons;

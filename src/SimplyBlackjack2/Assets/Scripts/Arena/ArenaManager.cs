@@ -162,7 +162,7 @@ public class ArenaManager : MonoBehaviour
     {
         if (instance == null)
         {
-            m_ArenaManagerSoundSource = SoundManager.Instance.CreateSoundSource("[ArenaManagerSounds]");
+            m_ArenaManagerSoundSource = SoundManager.Instance.CreateSoundSource("[ArenaManagerSounds]", SoundLayer.UI);
             instance = this;
         }
     }
@@ -619,7 +619,7 @@ public class ArenaManager : MonoBehaviour
                 {
                     Debug.Log("<b>Player with BJ or 21. Forcing Stand...</b> player=" + activePlayer.ID + " handValue=" + activePlayer.GetHandValue(true));
 
-                    GlobalManager.Instance.CurrentMatch.Stand(0);
+                    GlobalManager.Instance.CurrentMatch.Stand(GlobalManager.Instance.CurrentMatch.PlayerTurnIndex);
                     return true;
                 }
             }
@@ -1240,14 +1240,14 @@ public class ArenaManager : MonoBehaviour
             }
 
             RefreshUIComponentAvailability(AllInGO.GetComponent<Image>(), bInteractable);
-            RefreshUIComponentAvailability(AllInGO.GetComponentInChildren<Text>(), bInteractable);
+            RefreshUIComponentAvailability(AllInGO.GetComponentInChildren<Text>(true), bInteractable);
             AllInGO.GetComponent<Button>().interactable = bInteractable;
 
-            Coin50.GetComponentInChildren<Button>().interactable = bInteractable;
-            Coin100.GetComponentInChildren<Button>().interactable = bInteractable;
-            Coin200.GetComponentInChildren<Button>().interactable = bInteractable;
-            Coin500.GetComponentInChildren<Button>().interactable = bInteractable;
-            Coin1000.GetComponentInChildren<Button>().interactable = bInteractable;
+            Coin50.GetComponentInChildren<Button>(true).interactable = bInteractable;
+            Coin100.GetComponentInChildren<Button>(true).interactable = bInteractable;
+            Coin200.GetComponentInChildren<Button>(true).interactable = bInteractable;
+            Coin500.GetComponentInChildren<Button>(true).interactable = bInteractable;
+            Coin1000.GetComponentInChildren<Button>(true).interactable = bInteractable;
 
             if (!GlobalManager.Instance.CurrentMatch.IsOnlinePetitionPending)
             {
@@ -1470,6 +1470,7 @@ public class ArenaManager : MonoBehaviour
         Debug.Log("<b>[ArenaManager]</b> OnDoubleButton");
 
         m_iYourBet *= 2;
+        SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.DOUBLE_DOWN, GlobalManager.Instance.MyID);
         GlobalManager.Instance.CurrentMatch.Double(0);
     }
 

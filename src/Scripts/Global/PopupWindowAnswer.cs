@@ -1,0 +1,6 @@
+public enum PopupWindowAnswer
+{
+    NONE,
+    ACCEPT,
+    CANCEL
+}

@@ -1,0 +1,79 @@
+// Stand-in for Unity's engine (UnityEngine), which can't be had here: Input answers from the keys and pad
+// buttons that the host hands it for a frame (through EngineHost).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        Mouse0 = 323, Mouse1, Mouse2,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public Vector2 position;
+        public TouchPhase phase;
+    }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_QueuedKeys = new HashSet<KeyCode>();
+        static readonly HashSet<string> s_QueuedButtons = new HashSet<string>();
+        static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+        static HashSet<string> s_Buttons = new HashSet<string>();
+        static string[] s_Joysticks = new string[0];
+
+        internal static void Queue(KeyCode[] keys) { foreach (KeyCode k in keys) s_QueuedKeys.Add(k); }
+        internal static void QueueButtons(string[] buttons) { foreach (string b in buttons) s_QueuedButtons.Add(b); }
+        internal static void SetJoysticks(string[] names) => s_Joysticks = names ?? new string[0];
+
+        internal static void BeginFrame()
+        {
+            s_Keys = new HashSet<KeyCode>(s_QueuedKeys);
+            s_Buttons = new HashSet<string>(s_QueuedButtons);
+            s_QueuedKeys.Clear();
+            s_QueuedButtons.Clear();
+        }
+        internal static void EndFrame()
+        {
+            s_Keys.Clear();
+            s_Buttons.Clear();
+        }
+        internal static void Reset()
+        {
+            s_QueuedKeys.Clear(); s_QueuedButtons.Clear(); s_Keys.Clear(); s_Buttons.Clear();
+            s_Joysticks = new string[0];
+        }
+
+        public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
+        public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetButtonDown(string buttonName) => s_Buttons.Contains(buttonName);
+        public static bool GetButton(string buttonName) => s_Buttons.Contains(buttonName);
+        public static bool anyKeyDown => s_Keys.Count > 0 || s_Buttons.Count > 0;
+        public static bool anyKey => anyKeyDown;
+
+        /// <summary>Axes are at rest: the pad's stick and the mouse are not moved at the console.</summary>
+        public static float GetAxis(string axisName) => 0f;
+        public static void ResetInputAxes() { }
+
+        public static bool GetMouseButtonDown(int button) => s_Keys.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButton(int button) => s_Keys.Contains(KeyCode.Mouse0 + button);
+        public static Vector3 mousePosition => Vector3.zero;
+
+        public static bool touchSupported => false;
+        public static int touchCount => 0;
+        public static Touch GetTouch(int index) => new Touch();
+
+        public static string[] GetJoystickNames() => s_Joysticks.ToArray();
+    }
+}
