@@ -197,6 +197,11 @@ namespace SBJB2TE.Host
                 if (cards.Length > 0) lines.Add(path + ": " + cards);
             }
 
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null) lines.Add(path + ": " + slider.value + "/" + slider.maxValue);
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (toggle != null) lines.Add(path + ": " + (toggle.isOn ? "on" : "off"));
+
             Text text = go.GetComponent<Text>();
             if (text != null && text.enabled && text.text.Length > 0)
                 lines.Add(path + ": " + text.text.Replace("\n", " "));

@@ -77,6 +77,9 @@ namespace SBJB2TE.Tests
             }
         }
 
+        /// <summary>The game's scripts threw nothing (Unity would have logged it and gone on).</summary>
+        public void AssertNoExceptions() => Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
+
         public string Selected => UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject?.name;
 
         public static T Find<T>(string name) where T : Component =>
