@@ -42,6 +42,14 @@ namespace SBJB2TE.Tests
             if (boot) Boot();
         }
 
+        /// <summary>Quits and starts the player again on the same data folders.</summary>
+        public void Restart()
+        {
+            EngineHost.Reset();
+            ResetStatics(typeof(GlobalManager).Assembly);
+            Boot();
+        }
+
         /// <summary>Starts the player and runs it until the main menu is up.</summary>
         public void Boot()
         {
