@@ -142,7 +142,7 @@ namespace SBJB2TE.Host
             menu.countries = new StageSelectionMenu.StageSelectionPair[stages.Length];
             for (int i = 0; i < stages.Length; i++)
             {
-                Button stage = UI.Button(go.transform, "Stage_" + stages[i], null, null, null, -450 + (i % 4) * 300, 50 - (i / 4) * 200);
+                Button stage = UI.Button(go.transform, "Stage_" + stages[i], null, null, null, 450 - (i % 4) * 300, 50 - (i / 4) * 200);
                 GameObject stageGO = stage.gameObject;
                 stage.onClick.AddListener(() => { menu.ButtonSelectionStage(stageGO); menu.ButtonAccept(); });
                 menu.stageGO[i] = stage.GetComponent<Image>();

@@ -1,0 +1,48 @@
+using System.Linq;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+namespace SBJB2TE.Tests
+{
+    /// <summary>J10 Simply Blackjack: the stage selection, play alone, the coin record, and the spin wheel when broke.</summary>
+    public class SimplyBlackjackTests
+    {
+        [Fact]
+        public void AStageIsPlayedUntilBrokeThenTheWheelGivesTheCoinsOfTheColourUnderItsArrow()
+        {
+            using var session = new Session(seed: 2);
+            Play.ChooseMode(session, 3);
+            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f);
+            session.Input("right", "right", "return");
+            session.Until(() => session.Selected == "Stage_USA_LAS_VEGAS", 1f, "the stages");
+            session.Input("right");
+            Assert.Equal("Stage_COLOMBIA", session.Selected);
+            session.Input("left", "left", "return");
+            session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            Assert.Equal(SBJB2TEMatchType.SIMPLY_BLACKJACK, Play.Match.MatchType);
+            Assert.Equal(SBJB2TECountry.USA_WASHINGTON, Play.Match.Location);
+            Assert.Equal(1, Play.Match.NumberOfPlayersPlaying);
+
+            Play.UntilMyBet(session);
+            session.Input("click Button_AllIn", "click Button_AcceptBet");
+            Play.UntilMyTurn(session);
+            session.Input("click Button_Stand");
+            Play.UntilDealerShows(session);
+            GSData report = GSTestServer.Sent.Last();
+            Assert.Equal("SUBMIT_SIMPLYBJ_POINTS", report.GetString("eventKey"));
+            Assert.Equal(1000, report.GetInt("POINTS"));
+
+            GameObject wheel = ArenaManager.Instance.SpinWheelWindow;
+            session.Until(() => wheel.activeSelf, 10f, "the spin wheel");
+            Assert.Equal(0, Play.Me.Coins);
+            SpinWheelItem item = SBJB2TE.Host.Game.WheelItems[3];
+            Vector3 arrow = wheel.GetComponent<SpinWheelCanvasController>().RewardReference.transform.position;
+            EngineHost.PaintScreen((int)arrow.x - 20, (int)arrow.y - 20, 40, 40, item.Color);
+            session.Input("a");
+            session.Until(() => Play.Me.Coins == item.Coins, 10f, "the reward");
+            session.Until(() => !wheel.activeSelf && Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 15f, "the match going on");
+            session.AssertNoExceptions();
+        }
+    }
+}
