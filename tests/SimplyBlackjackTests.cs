@@ -41,6 +41,7 @@ namespace SBJB2TE.Tests
             EngineHost.PaintScreen((int)arrow.x - 20, (int)arrow.y - 20, 40, 40, item.Color);
             session.Input("a");
             session.Until(() => Play.Me.Coins == item.Coins, 10f, "the reward");
+            Assert.Equal("YOU WIN 1000 COINS!", ArenaManager.Instance.OverlayNotificationGO.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
             session.Until(() => !wheel.activeSelf && Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 15f, "the match going on");
             session.AssertNoExceptions();
         }
