@@ -33,6 +33,7 @@ namespace SBJB2TE.Tests
             Steamworks.SteamAPI.StandInRunning = false;
             Steamworks.SteamUserStats.StandInAchievements.Clear();
 
+            EngineHost.Platform = RuntimePlatform.WindowsPlayer;
             EngineHost.DataPath = Path.Combine(Folder, "Data");
             EngineHost.PersistentDataPath = Path.Combine(Folder, "Saves");
             Directory.CreateDirectory(EngineHost.DataPath);

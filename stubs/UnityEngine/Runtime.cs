@@ -46,8 +46,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>The desktop build: a Windows player.</summary>
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        /// <summary>The desktop build, a Windows player, unless a test says otherwise (EngineHost.Platform).</summary>
+        public static RuntimePlatform platform => EngineHost.Platform;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool runInBackground { get; set; }
