@@ -45,13 +45,33 @@ namespace SBJB2TE.Tests
                                      string split = "", string insurance = "", string winner = null, int round = 1)
         {
             string turnIndex = turn == ME ? "0" : turn == RIVAL ? "1" : "2";
-            string json = "{\"matchId\":\"" + MATCH + "\",\"matchData\":{\"roundNumber\":" + round
+            string json = "{\"matchId\":\"" + MATCH + "\",\"opponents\":[{\"id\":\"" + RIVAL + "\"}],\"matchData\":{\"roundNumber\":" + round
                 + ",\"tableSlots\":[\"" + ME + "\",\"" + RIVAL + "\",null,null],\"playersPlayingRound\":[\"" + ME + "\",\"" + RIVAL + "\"]"
                 + ",\"playerTurnIndex\":" + turnIndex + ",\"playerTurn\":\"" + turn + "\""
                 + ",\"playerCards\":{" + cards + "},\"playerSplittedCards\":{" + split + "},\"dealerCards\":[" + dealer + "]"
                 + ",\"bets\":{" + bets + "},\"playerCoins\":{" + coins + "},\"playerInsurance\":{" + insurance + "}"
                 + ",\"rankedWinner\":" + (winner == null ? "null" : "\"" + winner + "\"") + ",\"state\":\"" + state + "\"}}";
             GSTestServer.Answer("MatchDetails", request => json);
+        }
+
+        /// <summary>Logged in, a World Championship match found, and its arena up.</summary>
+        public static void EnterMatch(Session session, string shortCode = "RANKED_MATCH")
+        {
+            Start();
+            LogIn(session);
+            Play.ChooseMode(session, shortCode == "RANKED_MATCH" ? 1 : 2);
+            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
+            session.Input("right", "right", "return");
+            session.Until(() => GSTestServer.Sent.Any(r => r.GetString("@class") == ".MatchmakingRequest"), 5f, "the matchmaking");
+            MatchFound(shortCode);
+            session.Until(() => ArenaManager.isLoaded && Play.Match?.IsOnline == true, 3f, "the online match");
+        }
+
+        /// <summary>The server tells the game to ask for the match's data now.</summary>
+        public static void Update(Session session, System.Func<bool> until, string what)
+        {
+            GSTestServer.Deliver("{\"@class\":\".ScriptMessage\",\"data\":{\"Message\":\"update\"}}");
+            session.Until(until, 5f, what);
         }
 
         /// <summary>The last event of this key that the game sent.</summary>

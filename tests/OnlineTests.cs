@@ -129,5 +129,115 @@ namespace SBJB2TE.Tests
             Assert.Equal(new[] { SBJB2TECharacters.MARK, SBJB2TECharacters.KAMI }, Play.Match.GetPlayers().Select(p => p.Character));
             session.AssertNoExceptions();
         }
+    
+        [Fact]
+        public void TheServersMatchDataIsShownAndThePlayersActionsAreSentAsEvents()
+        {
+            using var session = new Session();
+            Online.EnterMatch(session);
+            Assert.Equal("WAITING_PLAYERS_MESSAGE", GlobalManager.Instance.GetPopupTextKey());
+            Online.MatchData("WAITING_BETS", Online.ME, coins: "\"u1\":\"1000\",\"u2\":\"900\"");
+            session.Until(() => Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 6f, "the match's data");
+            Assert.False(GlobalManager.Instance.IsPopupOpened());
+            Assert.Equal(1, Play.Match.GetPlayerByUserID(Online.RIVAL).TableSlot);
+            Assert.Equal(900, Play.Match.GetPlayerByUserID(Online.RIVAL).Coins);
+
+            Play.Bet(session, 100);
+            GSData bet = Online.Sent("SET_BET");
+            Assert.Equal(Online.MATCH, bet.GetString("MATCH_ID"));
+            Assert.Equal(150, bet.GetInt("AMOUNT"));
+
+            Online.MatchData("PLAYING", Online.ME, cards: "\"u1\":\"9S|7D\",\"u2\":\"XC|8H\"", dealer: "\"AS\",\"5H\"",
+                             bets: "\"u1\":\"150\",\"u2\":\"200\"", coins: "\"u1\":\"850\",\"u2\":\"700\"",
+                             split: "\"u2\":\"8C|3D\"", insurance: "\"u2\":\"100\"");
+            Online.Update(session, () => ArenaManager.Instance.InsuranceOverlayGO.activeInHierarchy, "the insurance offer");
+            Player rival = Play.Match.GetPlayerByUserID(Online.RIVAL);
+            Assert.Equal(new[] { "9S", "7D" }, Play.Me.MainHand.Select(c => SBJB2TEUtils.CardCharFromType(c.Type) + c.Suit.ToString().Substring(0, 1)));
+            Assert.Equal(2, rival.TotalCardsInSplittedHand);
+            Assert.Equal(100, rival.InsuranceBet);
+            Assert.Equal(200, rival.Bet);
+            Assert.Equal(16, Play.Me.GetHandValue(true));
+            Assert.Equal(2, Play.Match.DealerCards.Count);
+
+            session.Input("click Button_NoInsurance", "click Button_Hit", "click Button_Double", "click Button_Stand");
+            foreach (string action in new[] { "INSURANCE_NO", "HIT", "DOUBLE", "STAND" })
+                Assert.Equal(Online.MATCH, Online.SentAction(action).GetString("MATCH_ID"));
+
+            Online.MatchData("PLAYING", Online.ME, cards: "\"u1\":\"8S|8D\",\"u2\":\"XC|8H\"", dealer: "\"KS\",\"5H\"",
+                             bets: "\"u1\":\"150\",\"u2\":\"200\"", coins: "\"u1\":\"850\",\"u2\":\"700\"", round: 2);
+            Online.Update(session, () => ArenaManager.Instance.SplitOverlayGO.activeInHierarchy, "the split offer");
+            Assert.Equal(2, Play.Match.NumRound);
+            session.Input("a");
+            Assert.NotNull(Online.SentAction("SPLIT"));
+            session.AssertNoExceptions();
+        }
+    
+        static void Seated(Session session)
+        {
+            Online.MatchData("WAITING_BETS", Online.ME, coins: "\"u1\":\"1000\",\"u2\":\"900\"");
+            session.Until(() => Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 6f, "the match's data");
+        }
+
+        [Fact]
+        public void PlayersLeaveAndJoinTheRankedWinnerWinsAndTheExitIsSent()
+        {
+            using var session = new Session();
+            Online.EnterMatch(session);
+            Seated(session);
+            PlayerCanvasController rivalCanvas = ArenaManager.Instance.PlayerCanvas[1].GetComponent<PlayerCanvasController>();
+            Assert.Equal("Bob", rivalCanvas.transform.Find("HUD/Bar/Character_Name").GetComponent<Text>().text);
+
+            GSTestServer.Deliver("{\"@class\":\".MatchUpdatedMessage\",\"participants\":[" + Online.Participant(Online.ME, "Ann", "mark") + "," + Online.Participant("u3", "Cid", "greg") + "]}");
+            Assert.False(Play.Match.HasPlayerByID(Online.RIVAL));
+            Assert.Equal(SBJB2TECharacters.GREG, Play.Match.GetPlayerByUserID("u3").Character);
+
+            Online.MatchData("MATCH_FINISHED", string.Empty, winner: Online.ME);
+            Online.Update(session, () => Play.Match.MatchState == SBJB2TEMatchState.MATCH_FINISHED, "the end of the match");
+            session.Step(2);
+            Assert.Equal(SBJB2TEResultState.WINNER, Play.Me.MatchResult);
+            Assert.Equal(1, Online.Sent("SUBMIT_RANKED_WINS").GetInt("MARK_WINS"));
+            session.Until(() => ArenaManager.Instance.LeaderboardsWindow.activeSelf, 10f, "the leaderboards after the match");
+
+            session.Input("start", "a");
+            Assert.Equal(Online.MATCH, Online.Sent("PLAYER_MATCH_EXIT").GetString("MATCH_ID"));
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.mainMenu.activeInHierarchy, 2f, "the menus");
+            session.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ALostAuthorizationTakesThePlayerBackToTheMenus()
+        {
+            using var session = new Session();
+            Online.EnterMatch(session);
+            Seated(session);
+            GS.Reset();
+            GSTestServer.Answer("MatchDetails", request => "{\"error\":{\"authentication\":\"NOTAUTHORIZED\"}}");
+            Online.Update(session, () => GlobalManager.Instance.GetPopupTextKey() == "ONLINE_AUTHORIZATION_LOST", "the lost authorization");
+            session.Input("a");
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.mainMenu.activeInHierarchy, 2f, "the menus");
+            session.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ChatAndTauntsGoToTheServerAndComeBackToThePlayersCanvas()
+        {
+            using var session = new Session();
+            Online.EnterMatch(session);
+            Seated(session);
+            session.Input("l", "type InputField_Chat good luck", "a");
+            Assert.Equal("good luck", Online.Sent("PLAYER_CHAT").GetString("TEXT"));
+            Assert.False(ArenaManager.Instance.UIChatWindow.activeSelf);
+            session.Until(() => ArenaManager.Instance.TauntButton.GetComponent<Button>().interactable, 10f, "the taunt");
+            session.Input("r");
+            Assert.Equal(Online.MATCH, Online.Sent("PLAYER_TAUNT").GetString("MATCH_ID"));
+
+            Transform rival = ArenaManager.Instance.PlayerCanvas[1].transform;
+            GSTestServer.Deliver("{\"@class\":\".ScriptMessage\",\"data\":{\"Message\":\"CHAT|u2|see you\"}}");
+            Assert.True(rival.Find("ChatBalloon").gameObject.activeSelf);
+            Assert.Equal("SEE YOU", rival.Find("ChatBalloon/Text").GetComponent<Text>().text);
+            GSTestServer.Deliver("{\"@class\":\".ScriptMessage\",\"data\":{\"Message\":\"TAUNT|u2\"}}");
+            Assert.Equal("taunt", rival.Find("Character").GetComponent<AnimationController>().CurrentAnimation);
+            session.AssertNoExceptions();
+        }
     }
 }
