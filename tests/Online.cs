@@ -67,6 +67,13 @@ namespace SBJB2TE.Tests
             session.Until(() => ArenaManager.isLoaded && Play.Match?.IsOnline == true, 3f, "the online match");
         }
 
+        /// <summary>The players seated and waiting for bets.</summary>
+        public static void Seated(Session session)
+        {
+            MatchData("WAITING_BETS", ME, coins: "\"u1\":\"1000\",\"u2\":\"900\"");
+            session.Until(() => Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 6f, "the match's data");
+        }
+
         /// <summary>The server tells the game to ask for the match's data now.</summary>
         public static void Update(Session session, System.Func<bool> until, string what)
         {

@@ -172,18 +172,12 @@ namespace SBJB2TE.Tests
             session.AssertNoExceptions();
         }
     
-        static void Seated(Session session)
-        {
-            Online.MatchData("WAITING_BETS", Online.ME, coins: "\"u1\":\"1000\",\"u2\":\"900\"");
-            session.Until(() => Play.Match.MatchState == SBJB2TEMatchState.WAITING_BETS && Play.Me.IsSitting, 6f, "the match's data");
-        }
-
         [Fact]
         public void PlayersLeaveAndJoinTheRankedWinnerWinsAndTheExitIsSent()
         {
             using var session = new Session();
             Online.EnterMatch(session);
-            Seated(session);
+            Online.Seated(session);
             PlayerCanvasController rivalCanvas = ArenaManager.Instance.PlayerCanvas[1].GetComponent<PlayerCanvasController>();
             Assert.Equal("Bob", rivalCanvas.transform.Find("HUD/Bar/Character_Name").GetComponent<Text>().text);
 
@@ -209,7 +203,7 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session();
             Online.EnterMatch(session);
-            Seated(session);
+            Online.Seated(session);
             GS.Reset();
             GSTestServer.Answer("MatchDetails", request => "{\"error\":{\"authentication\":\"NOTAUTHORIZED\"}}");
             Online.Update(session, () => GlobalManager.Instance.GetPopupTextKey() == "ONLINE_AUTHORIZATION_LOST", "the lost authorization");
@@ -223,7 +217,7 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session();
             Online.EnterMatch(session);
-            Seated(session);
+            Online.Seated(session);
             session.Input("l", "type InputField_Chat good luck", "a");
             Assert.Equal("good luck", Online.Sent("PLAYER_CHAT").GetString("TEXT"));
             Assert.False(ArenaManager.Instance.UIChatWindow.activeSelf);

@@ -49,7 +49,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours)
                 if (!mb.m_Started && IsRunning(mb)) { mb.m_Started = true; Call(mb, "Start"); }
             foreach (MonoBehaviour mb in behaviours)
-                if (IsRunning(mb)) Call(mb, "Update");
+                if (mb.m_Started && IsRunning(mb)) Call(mb, "Update");
 
             foreach (MonoBehaviour mb in LiveBehaviours())
             {
@@ -66,11 +66,11 @@ namespace UnityEngine
             }
 
             foreach (MonoBehaviour mb in behaviours)
-                if (IsRunning(mb)) Call(mb, "LateUpdate");
+                if (mb.m_Started && IsRunning(mb)) Call(mb, "LateUpdate");
 
             GUI.BeginFrame();
             foreach (MonoBehaviour mb in LiveBehaviours())
-                if (IsRunning(mb) && FindMethod(mb.GetType(), "OnGUI") != null) Call(mb, "OnGUI");
+                if (mb.m_Started && IsRunning(mb) && FindMethod(mb.GetType(), "OnGUI") != null) Call(mb, "OnGUI");
             GUI.EndFrame();
 
             foreach (MonoBehaviour mb in LiveBehaviours())
