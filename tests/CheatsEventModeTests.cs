@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.IO;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+namespace SBJB2TE.Tests
+{
+    /// <summary>J20 the cheats window of a beta build, J21 event mode.</summary>
+    public class CheatsEventModeTests
+    {
+        [Fact]
+        public void TheCheatsWindowReportsScoresLogsInUnlocksAchievementsForcesCardsAndWinsTheMatch()
+        {
+            using var session = new Session(seed: 1);
+            var unlocked = new List<object>();
+            SBJB2TEEventsManager.AddListener(GameEvent.UnlockAchievement, (e, p) => { unlocked.Add(p[0]); return false; }, SBJB2TEEventsManager.Priority.Highest);
+            session.Input("d");
+            Assert.Contains("Login - Tester One User", EngineHost.GuiButtons);
+            session.Input("click Submit 1000 score", "click Login - Tester One User", "click Open achievements cheats", "click MILLIONAIRE");
+            Assert.Equal(1000, GSTestServer.Sent.Find(r => r.GetString("eventKey") == "SUBMIT_SIMPLYBJ_POINTS").GetInt("POINTS"));
+            Assert.Equal("testerone", GSTestServer.Sent.Find(r => r.GetString("@class") == ".AuthenticationRequest").GetString("userName"));
+            Assert.Equal(new object[] { SBJB2TEAchievements.MILLIONAIRE }, unlocked);
+            session.Input("d", "d");
+            Assert.Empty(EngineHost.GuiButtons);
+
+            Play.EnterSinglePlayerMatch(session);
+            session.Input("back");
+            Assert.Contains("Win Match (KEY: N)", EngineHost.GuiButtons);
+            session.Input("click Force My Player Initial BJ");
+            Assert.True(OfflineServer.Instance.CheatForceMyPlayerInitialBJ);
+            Play.Bet(session);
+            session.Until(() => Play.Me.TotalCardsInMainHand == 2, 10f, "the deal");
+            Assert.True(Play.Me.HasBlackjack());
+            session.Input("click Win Match");
+            Assert.Equal(SBJB2TEResultState.WINNER, Play.Me.MatchResult);
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 15f, "the dialog");
+            session.AssertNoExceptions();
+        }
+
+        [Fact]
+        public void EventModeEndsAfterItsMatchesTakesAnEmailAndPlaysTheEndingMovie()
+        {
+            using var session = new Session(seed: 5, eventMode: true, boot: false);
+            File.WriteAllText(Path.Combine(EngineHost.DataPath, "e.txt"), "1\n");
+            session.Boot();
+            Assert.Equal(1, GlobalManager.Instance.EventMatchesLimit);
+            Assert.NotNull(Session.Find<UnityEngine.UI.Text>("MultiplayerDisabledOnEvents"));
+            GlobalManager.Instance.RoundMax = 1;
+
+            session.Input("return");
+            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
+            session.Input("right", "right", "return");
+            session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
+            session.Input("return");
+            session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            Play.Bet(session);
+            Play.UntilMyTurn(session);
+            session.Input("click Button_Stand");
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 30f, "the dialog");
+            session.Input("return");
+            session.Until(() => EngineHost.CurrentScene == "EventModeEnding", 2f, "the event's ending");
+
+            session.Input("type InputField_Email fan@example.com", "click Button_Send");
+            Assert.Equal("fan@example.com", File.ReadAllText(Path.Combine(EngineHost.DataPath, "emails.txt")).Trim());
+            MediaPlayerCtrl movie = Object.FindObjectOfType<MediaPlayerCtrl>();
+            Assert.True(movie.IsPlaying);
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.mainMenu.activeInHierarchy, 15f, "the first scene after the movie");
+            Assert.Null(GlobalManager.Instance.CurrentMatch);
+            session.AssertNoExceptions();
+        }
+    }
+}
