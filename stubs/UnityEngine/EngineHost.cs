@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static string DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
         public static string PersistentDataPath = System.IO.Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SBJB2TE");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "SBJB2TE");
         /// <summary>The platform the engine reports: the desktop build.</summary>
         public static RuntimePlatform Platform = RuntimePlatform.WindowsPlayer;
         public static string ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
