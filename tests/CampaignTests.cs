@@ -13,8 +13,7 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session();
             Play.ChooseMode(session, 0);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f);
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f);
 
             var saved = new SavedGame();
@@ -248,8 +247,7 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session();
             Play.ChooseMode(session, 0);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f);
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f);
             string opponent = Session.Find<Text>("NextOpponent").text;
 

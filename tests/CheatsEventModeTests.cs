@@ -49,8 +49,7 @@ namespace SBJB2TE.Tests
             GlobalManager.Instance.RoundMax = 1;
 
             session.Input("return");
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
             session.Input("return");
             session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");

@@ -96,8 +96,7 @@ namespace SBJB2TE.Tests
             Steamworks.SteamAPI.StandInRunning = true;
             session.Boot();
             Play.ChooseMode(session, 3);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f);
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => session.Selected == "Stage_USA_LAS_VEGAS", 1f, "the stages");
             session.Input("return");
             session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");

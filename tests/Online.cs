@@ -60,8 +60,7 @@ namespace SBJB2TE.Tests
             Start();
             LogIn(session);
             Play.ChooseMode(session, shortCode == "RANKED_MATCH" ? 1 : 2);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => GSTestServer.Sent.Any(r => r.GetString("@class") == ".MatchmakingRequest"), 5f, "the matchmaking");
             MatchFound(shortCode);
             session.Until(() => ArenaManager.isLoaded && Play.Match?.IsOnline == true, 3f, "the online match");

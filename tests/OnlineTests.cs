@@ -12,8 +12,7 @@ namespace SBJB2TE.Tests
         static void OpenOnlineMenu(Session session, int mode = 2)
         {
             Play.ChooseMode(session, mode);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => MenusManager.Instance.onlineMenu.activeInHierarchy, 1f, "the online menu");
         }
 

@@ -15,11 +15,17 @@ namespace SBJB2TE.Tests
         public static void EnterSinglePlayerMatch(Session session)
         {
             ChooseMode(session, 0);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
-            session.Input("right", "right", "return");
+            ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the single player map");
             session.Input("return");
             session.Until(() => ArenaManager.isLoaded && Match != null && Match.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+        }
+
+        /// <summary>Mark, two characters right of the first, in the character selection.</summary>
+        public static void ChooseMark(Session session)
+        {
+            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f, "the character selection");
+            session.Input("right", "right", "return");
         }
 
         /// <summary>Start game, then the mode at this place among the modes' buttons.</summary>

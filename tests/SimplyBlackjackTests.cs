@@ -13,8 +13,7 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session(seed: 2);
             Play.ChooseMode(session, 3);
-            session.Until(() => MenusManager.Instance.playerSelectionMenu.activeInHierarchy, 1f);
-            session.Input("right", "right", "return");
+            Play.ChooseMark(session);
             session.Until(() => session.Selected == "Stage_USA_LAS_VEGAS", 1f, "the stages");
             session.Input("right");
             Assert.Equal("Stage_COLOMBIA", session.Selected);
