@@ -13,9 +13,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        public EventSystem currentInputModule { get; }
-        public GameObject selectedObject => currentInputModule?.currentSelectedGameObject;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class AxisEventData : BaseEventData
@@ -30,7 +28,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
-        public GameObject firstSelectedGameObject;
 
         void OnEnable() => current = this;
         void OnDisable() { if (current == this) current = null; }

@@ -24,7 +24,6 @@ namespace UnityEngine.UI
     {
         string m_Text = string.Empty;
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic
@@ -36,10 +35,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
-    }
+    public class RawImage : MaskableGraphic { }
 
     public struct Navigation
     {
@@ -134,27 +130,13 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-
-        bool m_IsOn;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (value == m_IsOn) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn { get; set; }
     }
 
     public class InputField : Selectable
     {
         string m_Text = string.Empty;
         public Text textComponent { get; set; }
-        public bool isFocused { get; private set; }
         public string text
         {
             get => m_Text;
@@ -164,21 +146,17 @@ namespace UnityEngine.UI
                 if (textComponent != null) textComponent.text = m_Text;
             }
         }
-        public void ActivateInputField()
-        {
-            isFocused = true;
-            Select();
-        }
+        public void ActivateInputField() => Select();
     }
 
     public class ScrollRect : MonoBehaviour
     {
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
+        float m_VerticalNormalizedPosition;
         public Vector2 normalizedPosition
         {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { horizontalNormalizedPosition = value.x; verticalNormalizedPosition = value.y; }
+            get => new Vector2(horizontalNormalizedPosition, m_VerticalNormalizedPosition);
+            set { horizontalNormalizedPosition = value.x; m_VerticalNormalizedPosition = value.y; }
         }
     }
 }

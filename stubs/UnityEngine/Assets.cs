@@ -129,9 +129,7 @@ namespace UnityEngine
     {
         Color m_Color = Color.white;
         public void SetColor(Color color) => m_Color = color;
-        public Color GetColor() => m_Color;
         public void SetAlpha(float alpha) => m_Color.a = alpha;
-        public float GetAlpha() => m_Color.a;
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

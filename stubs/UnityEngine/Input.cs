@@ -8,12 +8,10 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Mouse0 = 323, Mouse1, Mouse2,
-        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+        Mouse0 = 323, Mouse1, Mouse2
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -55,12 +53,8 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
-        public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetButtonDown(string buttonName) => s_Buttons.Contains(buttonName);
-        public static bool GetButton(string buttonName) => s_Buttons.Contains(buttonName);
         public static bool anyKeyDown => s_Keys.Count > 0 || s_Buttons.Count > 0;
-        public static bool anyKey => anyKeyDown;
 
         /// <summary>Axes are at rest: the pad's stick and the mouse are not moved at the console.</summary>
         public static float GetAxis(string axisName) => 0f;

@@ -153,7 +153,6 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
         public override string name { get => m_GameObject != null ? m_GameObject.name : base.name; set { if (m_GameObject != null) m_GameObject.name = value; } }
-        public string tag => "Untagged";
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
@@ -251,9 +250,5 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) => m_Invokes.Add((methodName, Time.time + time));
-        public void CancelInvoke() => m_Invokes.Clear();
-        public bool IsInvoking(string methodName) => m_Invokes.Any(i => i.method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -11,9 +11,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float time { get; private set; }
-        public static float realtimeSinceStartup => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -122,12 +120,8 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", CultureInfo.InvariantCulture);
         public static float GetFloat(string key, float defaultValue = 0f) =>
             Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value ?? string.Empty;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
@@ -160,7 +154,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate = 0)
         {

@@ -8,12 +8,10 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public bool isLoaded => !string.IsNullOrEmpty(name) && name == EngineHost.CurrentScene && !EngineHost.IsLoadPending;
-        public int buildIndex => EngineHost.Scenes.IndexOf(name);
     }
 
     public static class SceneManager
     {
-        public static int sceneCount => 1;
         public static Scene GetActiveScene() => new Scene { name = EngineHost.CurrentScene };
         public static Scene GetSceneAt(int index) => GetActiveScene();
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
