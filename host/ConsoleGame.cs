@@ -34,12 +34,19 @@ namespace SBJB2TE.Host
             { "l", "XBOX_ButtonLeftShoulder" }, { "r", "XBOX_ButtonRightShoulder" }, { "start", "XBOX_ButtonStart" }, { "back", "XBOX_ButtonBack" },
         };
 
+        /// <summary>The pad's d-pad, by the axes of the game's input manager.</summary>
+        static readonly Dictionary<string, (string, float)> DPAD = new Dictionary<string, (string, float)>
+        {
+            { "up", ("XBOX360_ControllerDPadVertical", 1f) }, { "down", ("XBOX360_ControllerDPadVertical", -1f) },
+            { "left", ("XBOX360_ControllerDPadHorizontal", -1f) }, { "right", ("XBOX360_ControllerDPadHorizontal", 1f) },
+        };
+
         public const string PAD_NAME = "Controller (Xbox One For Windows)";
 
         const string HELP =
             "Keys: up down left right return escape d f12 | pad: a b x y l r start back | key NAME (any key, e.g. key w)\n" +
             "click NAME (a button, or a cheats GUI button by the start of its label) | type NAME TEXT (an input field)\n" +
-            "pad on|off | wait SECONDS | look | help | quit. Several keys may go on one line: down down return";
+            "pad on|off, pad up|down|left|right (the d-pad of a plugged pad) | wait SECONDS | look | help | quit. Several keys may go on one line: down down return";
 
         public static void Run(TextReader input)
         {
@@ -131,8 +138,11 @@ namespace SBJB2TE.Host
                 case "type" when words.Length > 1:
                     Type(words[1], words.Length > 2 ? words[2] : string.Empty);
                     return true;
-                case "pad" when words.Length > 1:
+                case "pad" when words.Length > 1 && (words[1] == "on" || words[1] == "off"):
                     EngineHost.SetJoysticks(words[1] == "on" ? PAD_NAME : string.Empty);
+                    return true;
+                case "pad" when words.Length > 1 && DPAD.TryGetValue(words[1], out (string axis, float value) dpad):
+                    EngineHost.MoveAxis(dpad.axis, dpad.value);
                     return true;
                 default:
                     return false;

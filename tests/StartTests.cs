@@ -90,7 +90,7 @@ namespace SBJB2TE.Tests
             Assert.True(InputManager.Instance.IsAvailable(SBJB2TEInputs.KEYBOARD));
             Assert.False(InputManager.Instance.IsAvailable(SBJB2TEInputs.CONTROLLER));
 
-            session.Input("pad on", "a", "y", "back");
+            session.Input("pad on", "a", "y", "back", "pad right");
             Assert.True(InputManager.Instance.IsAvailable(SBJB2TEInputs.CONTROLLER));
             Assert.True(InputManager.Instance.CurrentControllerInfo.Is(ControllerInfo.CONTROLLER_XBOX_ONE));
             session.Input("pad off");
@@ -99,7 +99,7 @@ namespace SBJB2TE.Tests
             Assert.True(InputManager.Instance.IsAvailable(SBJB2TEInputs.MOUSE));
 
             Assert.Equal(new[] { GameEvent.PressedButtonA, GameEvent.PressedButtonB, GameEvent.PressedUp, GameEvent.PressedRight,
-                                 GameEvent.PressedButtonA, GameEvent.PressedButtonY, GameEvent.PressedBack }, events);
+                                 GameEvent.PressedButtonA, GameEvent.PressedButtonY, GameEvent.PressedBack, GameEvent.PressedRight }, events);
             session.AssertNoExceptions();
         }
 

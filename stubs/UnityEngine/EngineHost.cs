@@ -106,6 +106,8 @@ namespace UnityEngine
         public static void Press(params KeyCode[] keys) => Input.Queue(keys);
         /// <summary>Buttons of the input manager (e.g. "XBOX_ButtonA") pressed for the next frame.</summary>
         public static void PressButton(params string[] buttons) => Input.QueueButtons(buttons);
+        /// <summary>An axis of the input manager (e.g. the pad's "XBOX360_ControllerDPadVertical") moved for the next frame.</summary>
+        public static void MoveAxis(string axis, float value) => Input.QueueAxis(axis, value);
         /// <summary>The names that Input.GetJoystickNames reports: a pad connected, or "" for none.</summary>
         public static void SetJoysticks(params string[] names) => Input.SetJoysticks(names);
         /// <summary>Clicks, in the next OnGUI pass, the first GUI button whose label starts with this text.</summary>

@@ -28,27 +28,33 @@ namespace UnityEngine
         static readonly HashSet<string> s_QueuedButtons = new HashSet<string>();
         static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
         static HashSet<string> s_Buttons = new HashSet<string>();
+        static readonly Dictionary<string, float> s_QueuedAxes = new Dictionary<string, float>();
+        static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static string[] s_Joysticks = new string[0];
 
         internal static void Queue(KeyCode[] keys) { foreach (KeyCode k in keys) s_QueuedKeys.Add(k); }
         internal static void QueueButtons(string[] buttons) { foreach (string b in buttons) s_QueuedButtons.Add(b); }
         internal static void SetJoysticks(string[] names) => s_Joysticks = names ?? new string[0];
+        internal static void QueueAxis(string axis, float value) => s_QueuedAxes[axis] = value;
 
         internal static void BeginFrame()
         {
             s_Keys = new HashSet<KeyCode>(s_QueuedKeys);
             s_Buttons = new HashSet<string>(s_QueuedButtons);
+            s_Axes = new Dictionary<string, float>(s_QueuedAxes);
             s_QueuedKeys.Clear();
             s_QueuedButtons.Clear();
+            s_QueuedAxes.Clear();
         }
         internal static void EndFrame()
         {
             s_Keys.Clear();
             s_Buttons.Clear();
+            s_Axes.Clear();
         }
         internal static void Reset()
         {
-            s_QueuedKeys.Clear(); s_QueuedButtons.Clear(); s_Keys.Clear(); s_Buttons.Clear();
+            s_QueuedKeys.Clear(); s_QueuedButtons.Clear(); s_Keys.Clear(); s_Buttons.Clear(); s_QueuedAxes.Clear(); s_Axes.Clear();
             s_Joysticks = new string[0];
         }
 
@@ -56,8 +62,8 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) => s_Buttons.Contains(buttonName);
         public static bool anyKeyDown => s_Keys.Count > 0 || s_Buttons.Count > 0;
 
-        /// <summary>Axes are at rest: the pad's stick and the mouse are not moved at the console.</summary>
-        public static float GetAxis(string axisName) => 0f;
+        /// <summary>An axis moved for the frame (the pad's d-pad), else at rest.</summary>
+        public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float value) ? value : 0f;
         public static void ResetInputAxes() { }
 
         public static bool GetMouseButtonDown(int button) => s_Keys.Contains(KeyCode.Mouse0 + button);
