@@ -51,13 +51,11 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours)
                 if (mb.m_Started && IsRunning(mb)) Call(mb, "Update");
 
-            foreach (MonoBehaviour mb in LiveBehaviours())
+            // Coroutines started in this frame wait for the next one, so the frame's behaviours are all there is to resume.
+            foreach (MonoBehaviour mb in behaviours)
             {
                 if (!mb.gameObject.activeInHierarchy) continue;
-                foreach (Coroutine co in mb.m_Coroutines.ToList())
-                    if (!co.m_Done && !co.m_EndOfFrame && (co.m_Waiting == null || co.m_Waiting.m_Done) && Time.time >= co.m_WakeTime && co.m_YieldFrame < Time.frameCount)
-                        Advance(mb, co);
-                mb.m_Coroutines.RemoveAll(c => c.m_Done);
+                ResumeCoroutines(mb, false);
                 foreach (var inv in mb.m_Invokes.Where(i => i.time <= Time.time).ToList())
                 {
                     mb.m_Invokes.Remove(inv);
@@ -69,16 +67,12 @@ namespace UnityEngine
                 if (mb.m_Started && IsRunning(mb)) Call(mb, "LateUpdate");
 
             GUI.BeginFrame();
-            foreach (MonoBehaviour mb in LiveBehaviours())
-                if (mb.m_Started && IsRunning(mb) && FindMethod(mb.GetType(), "OnGUI") != null) Call(mb, "OnGUI");
+            foreach (MonoBehaviour mb in behaviours)
+                if (mb.m_Started && IsRunning(mb)) Call(mb, "OnGUI");
             GUI.EndFrame();
 
             foreach (MonoBehaviour mb in LiveBehaviours())
-            {
-                foreach (Coroutine co in mb.m_Coroutines.ToList())
-                    if (!co.m_Done && co.m_EndOfFrame && mb.gameObject.activeInHierarchy) { co.m_EndOfFrame = false; Advance(mb, co); }
-                mb.m_Coroutines.RemoveAll(c => c.m_Done);
-            }
+                if (mb.gameObject.activeInHierarchy) ResumeCoroutines(mb, true);
 
             foreach (var d in s_DestroyQueue.Where(d => d.time <= Time.time).ToList())
             {
@@ -86,6 +80,19 @@ namespace UnityEngine
                 if (d.obj) DestroyNow(d.obj);
             }
             Input.EndFrame();
+        }
+
+        /// <summary>Resumes the coroutines that wait for the end of the frame, or else those whose wait is over.</summary>
+        static void ResumeCoroutines(MonoBehaviour mb, bool endOfFrame)
+        {
+            foreach (Coroutine co in mb.m_Coroutines.ToList())
+            {
+                if (co.m_Done || co.m_EndOfFrame != endOfFrame) continue;
+                if (!endOfFrame && ((co.m_Waiting != null && !co.m_Waiting.m_Done) || Time.time < co.m_WakeTime || co.m_YieldFrame >= Time.frameCount)) continue;
+                co.m_EndOfFrame = false;
+                Advance(mb, co);
+            }
+            mb.m_Coroutines.RemoveAll(c => c.m_Done);
         }
 
         static bool IsRunning(MonoBehaviour mb) => !mb.m_Destroyed && mb.m_Awoken && mb.enabled && mb.gameObject.activeInHierarchy;
