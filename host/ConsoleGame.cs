@@ -149,10 +149,13 @@ namespace SBJB2TE.Host
             }
         }
 
+        /// <summary>The component of this type on the active game object of this name, as on the screen.</summary>
+        public static T Find<T>(string name) where T : Component =>
+            EngineHost.Objects.Where(go => go.name == name && go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+
         static void Click(string name)
         {
-            Button button = EngineHost.Objects.Where(go => go.name == name && go.activeInHierarchy)
-                                              .Select(go => go.GetComponent<Button>()).FirstOrDefault(b => b != null);
+            Button button = Find<Button>(name);
             if (button == null)
             {
                 EngineHost.ClickGui(name);
@@ -165,8 +168,7 @@ namespace SBJB2TE.Host
 
         static void Type(string name, string text)
         {
-            InputField field = EngineHost.Objects.Where(go => go.name == name && go.activeInHierarchy)
-                                                 .Select(go => go.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            InputField field = Find<InputField>(name);
             if (field != null) field.text = text;
             else Console.WriteLine("  (no input field " + name + ")");
         }

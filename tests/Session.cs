@@ -91,8 +91,7 @@ namespace SBJB2TE.Tests
 
         public string Selected => UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject?.name;
 
-        public static T Find<T>(string name) where T : Component =>
-            EngineHost.Objects.Where(go => go.name == name && go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+        public static T Find<T>(string name) where T : Component => ConsoleGame.Find<T>(name);
 
         public void Dispose()
         {
