@@ -52,7 +52,7 @@ namespace SBJB2TE.Tests
             Play.ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
             session.Input("return");
-            session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            Play.UntilMatch(session);
             Play.Bet(session);
             Play.UntilMyTurn(session);
             session.Input("click Button_Stand");

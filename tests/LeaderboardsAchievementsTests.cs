@@ -99,7 +99,7 @@ namespace SBJB2TE.Tests
             Play.ChooseMark(session);
             session.Until(() => session.Selected == "Stage_USA_LAS_VEGAS", 1f, "the stages");
             session.Input("return");
-            session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            Play.UntilMatch(session);
             OfflineServer.Instance.CheatForceMyPlayerInitialBJ = true;
             for (int round = 1; round <= 5; round++)
             {

@@ -18,8 +18,12 @@ namespace SBJB2TE.Tests
             ChooseMark(session);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the single player map");
             session.Input("return");
-            session.Until(() => ArenaManager.isLoaded && Match != null && Match.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            UntilMatch(session);
         }
+
+        /// <summary>The arena up and its match taking bets.</summary>
+        public static void UntilMatch(Session session) =>
+            session.Until(() => ArenaManager.isLoaded && Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
 
         /// <summary>Mark, two characters right of the first, in the character selection.</summary>
         public static void ChooseMark(Session session)

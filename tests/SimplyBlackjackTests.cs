@@ -18,7 +18,7 @@ namespace SBJB2TE.Tests
             session.Input("right");
             Assert.Equal("Stage_COLOMBIA", session.Selected);
             session.Input("left", "left", "return");
-            session.Until(() => ArenaManager.isLoaded && Play.Match?.MatchState == SBJB2TEMatchState.WAITING_BETS, 5f, "the match");
+            Play.UntilMatch(session);
             Assert.Equal(SBJB2TEMatchType.SIMPLY_BLACKJACK, Play.Match.MatchType);
             Assert.Equal(SBJB2TECountry.USA_WASHINGTON, Play.Match.Location);
             Assert.Equal(1, Play.Match.NumberOfPlayersPlaying);
