@@ -408,6 +408,7 @@ public class ArenaManager : MonoBehaviour
 
     void OnDestroy() 
     {
+        isLoaded = false;
         SBJB2TEEventsManager.RemoveListener(GameEvent.NewRound, OnNewRound);
         SBJB2TEEventsManager.RemoveListener(GameEvent.EndMatch, OnEndMatch);
         SBJB2TEEventsManager.RemoveListener(GameEvent.NewMatchState, OnNewMatchState);
