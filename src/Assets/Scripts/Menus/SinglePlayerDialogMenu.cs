@@ -54,6 +54,7 @@ public class SinglePlayerDialogMenu : MonoBehaviour
     {
         if (GlobalManager.Instance.EventModeEnabled && GlobalManager.Instance.EventMatchesPlayed >= GlobalManager.Instance.EventMatchesLimit)
         {
+            GlobalManager.Instance.EventMatchesPlayed = 0;
             SceneManager.LoadScene("EventModeEnding");
             return;
         }
