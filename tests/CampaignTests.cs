@@ -189,13 +189,7 @@ namespace SBJB2TE.Tests
             Play.ChooseMode(session, 0);
             session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
             Assert.Equal("NEXT OPPONENT: Tony", Session.Find<Text>("NextOpponent").text);
-            session.Input("return");
-            Play.UntilMatch(session);
-            Play.Bet(session);
-            Play.UntilMyTurn(session);
-            session.Input("click Button_Stand");
-
-            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 30f, "the dialog");
+            Play.MatchStandingUntilTheDialog(session);
             Assert.Equal(SBJB2TEResultState.WINNER, GlobalManager.Instance.MyPlayerMatchState);
             Assert.Equal("YOU WIN", Session.Find<Text>("Result").text);
             Assert.NotNull(Session.Find<Text>("AllDefeated"));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
@@ -13,17 +14,6 @@ namespace SBJB2TE.Tests
         public void TheCheatsWindowReportsScoresLogsInUnlocksAchievementsForcesCardsAndWinsTheMatch()
         {
             using var session = new Session(seed: 1);
-            var unlocked = new List<object>();
-            SBJB2TEEventsManager.AddListener(GameEvent.UnlockAchievement, (e, p) => { unlocked.Add(p[0]); return false; }, SBJB2TEEventsManager.Priority.Highest);
-            session.Input("d");
-            Assert.Contains("Login - Tester One User", EngineHost.GuiButtons);
-            session.Input("click Submit 1000 score", "click Login - Tester One User", "click Open achievements cheats", "click MILLIONAIRE");
-            Assert.Equal(1000, GSTestServer.Sent.Find(r => r.GetString("eventKey") == "SUBMIT_SIMPLYBJ_POINTS").GetInt("POINTS"));
-            Assert.Equal("testerone", GSTestServer.Sent.Find(r => r.GetString("@class") == ".AuthenticationRequest").GetString("userName"));
-            Assert.Equal(new object[] { SBJB2TEAchievements.MILLIONAIRE }, unlocked);
-            session.Input("d", "d");
-            Assert.Empty(EngineHost.GuiButtons);
-
             Play.EnterSinglePlayerMatch(session);
             session.Input("back");
             Assert.Contains("Win Match (KEY: N)", EngineHost.GuiButtons);
@@ -35,37 +25,56 @@ namespace SBJB2TE.Tests
             session.Input("click Win Match");
             Assert.Equal(SBJB2TEResultState.WINNER, Play.Me.MatchResult);
             session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 15f, "the dialog");
+
+            // The next match left by the arena's MENU: the window, still open, shows the menu's own cheats
+            session.Input("return");
+            session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
+            session.Input("return");
+            Play.UntilMatch(session);
+            session.Input("click Button_Menu", "a");
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.mainMenu.activeInHierarchy, 2f, "the main menu");
+            var unlocked = new List<object>();
+            SBJB2TEEventsManager.AddListener(GameEvent.UnlockAchievement, (e, p) => { unlocked.Add(p[0]); return false; }, SBJB2TEEventsManager.Priority.Highest);
+            Assert.Contains("Login - Tester One User", EngineHost.GuiButtons);
+            session.Input("click Submit 1000 score", "click Login - Tester One User", "click Open achievements cheats", "click MILLIONAIRE");
+            Assert.Equal(1000, GSTestServer.Sent.Find(r => r.GetString("eventKey") == "SUBMIT_SIMPLYBJ_POINTS").GetInt("POINTS"));
+            Assert.Equal("testerone", GSTestServer.Sent.Find(r => r.GetString("@class") == ".AuthenticationRequest").GetString("userName"));
+            Assert.Equal(new object[] { SBJB2TEAchievements.MILLIONAIRE }, unlocked);
+            session.Input("d", "d");
+            Assert.Empty(EngineHost.GuiButtons);
             session.AssertNoExceptions();
         }
 
         [Fact]
-        public void EventModeEndsAfterItsMatchesTakesAnEmailAndPlaysTheEndingMovie()
+        public void EventModeEndsAfterItsMatchesTakesAnEmailAndPlaysTheEndingMovieForEachVisitor()
         {
-            using var session = new Session(seed: 5, eventMode: true, boot: false);
-            File.WriteAllText(Path.Combine(EngineHost.DataPath, "e.txt"), "1\n");
+            using var session = new Session(seed: 3, eventMode: true, boot: false);
+            File.WriteAllText(Path.Combine(EngineHost.DataPath, "e.txt"), "2\n");
             session.Boot();
-            Assert.Equal(1, GlobalManager.Instance.EventMatchesLimit);
+            Assert.Equal(2, GlobalManager.Instance.EventMatchesLimit);
             Assert.NotNull(Session.Find<UnityEngine.UI.Text>("MultiplayerDisabledOnEvents"));
             GlobalManager.Instance.RoundMax = 1;
 
             session.Input("return");
             Play.ChooseMark(session);
-            session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
-            session.Input("return");
-            Play.UntilMatch(session);
-            Play.Bet(session);
-            Play.UntilMyTurn(session);
-            session.Input("click Button_Stand");
-            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 30f, "the dialog");
-            session.Input("return");
-            session.Until(() => EngineHost.CurrentScene == "EventModeEnding", 2f, "the event's ending");
+            foreach (string email in new[] { "fan@example.com", "next@example.com" })
+            {
+                for (int match = 0; match < 2; match++)
+                {
+                    session.Until(() => MenusManager.Instance.singlePlayerMap.activeInHierarchy, 1f, "the map");
+                    Play.MatchStandingUntilTheDialog(session);
+                    session.Input("return");
+                }
+                session.Until(() => EngineHost.CurrentScene == "EventModeEnding", 2f, "the event's ending");
 
-            session.Input("type InputField_Email fan@example.com", "click Button_Send");
-            Assert.Equal("fan@example.com", File.ReadAllText(Path.Combine(EngineHost.DataPath, "emails.txt")).Trim());
-            MediaPlayerCtrl movie = Object.FindObjectOfType<MediaPlayerCtrl>();
-            Assert.True(movie.IsPlaying);
-            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.mainMenu.activeInHierarchy, 15f, "the first scene after the movie");
-            Assert.Null(GlobalManager.Instance.CurrentMatch);
+                session.Input("type InputField_Email " + email, "click Button_Send");
+                Assert.Equal(email, File.ReadAllLines(Path.Combine(EngineHost.DataPath, "emails.txt")).Last());
+                MediaPlayerCtrl movie = Object.FindObjectOfType<MediaPlayerCtrl>();
+                Assert.True(movie.IsPlaying);
+                session.Until(() => MenusManager.isLoaded && session.Selected == "Button_StartGame", 15f, "the first scene after the movie");
+                Assert.Null(GlobalManager.Instance.CurrentMatch);
+                session.Input("return"); // the next visitor goes on with the saved single player's map
+            }
             session.AssertNoExceptions();
         }
     }

@@ -60,6 +60,17 @@ namespace SBJB2TE.Tests
             session.Input("click Button_AcceptBet");
         }
 
+        /// <summary>The map's PLAY, then a match of one round (RoundMax 1): my bet and my stand, until the dialog after it.</summary>
+        public static void MatchStandingUntilTheDialog(Session session)
+        {
+            session.Input("return");
+            UntilMatch(session);
+            Bet(session);
+            UntilMyTurn(session);
+            session.Input("click Button_Stand");
+            session.Until(() => MenusManager.isLoaded && MenusManager.Instance.dialogSinglePlayer.activeInHierarchy, 30f, "the dialog");
+        }
+
         public static Sprite DealerCard(int index) =>
             ArenaManager.Instance.DealerCanvas.transform.Find("CardsDealer/Card" + index).GetComponent<UnityEngine.UI.Image>().sprite;
 

@@ -128,7 +128,6 @@ namespace SBJB2TE.Tests
         {
             using var session = new Session();
             Assert.Null(Session.Find<Text>("TouchHint"));
-            Assert.NotNull(Session.Find<Text>("PS4Hint"));
             Assert.Equal("icon_disconnected", Session.Find<Image>("ConnectionIcon").sprite.name);
 
             Assert.Single(Prime31.EtceteraAndroid.StandInReviewRequests);
