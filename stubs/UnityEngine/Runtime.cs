@@ -50,7 +50,8 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static bool runInBackground { get; set; }
         public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static string dataPath => EngineHost.DataPath;
+        /// <summary>The player's data folder, there from the start as in a Unity build.</summary>
+        public static string dataPath => Directory.CreateDirectory(EngineHost.DataPath).FullName;
         /// <summary>A folder of this machine that the engine creates, as Unity does.</summary>
         public static string persistentDataPath
         {
