@@ -36,9 +36,6 @@ namespace SBJB2TE.Host
             EnableDisableOnPlatform touchHint = UI.Label(t, "TouchHint", "TAP TO PLAY", null, 0, -500).gameObject.AddComponent<EnableDisableOnPlatform>();
             touchHint.Platforms = SBJB2TESupportedPlatforms.PC_WINDOWS;
             touchHint.Enable = false;
-            EnableDisableOnPlatform padHint = UI.Label(t, "PS4Hint", "PRESS OPTIONS", null, 0, -520).gameObject.AddComponent<EnableDisableOnPlatform>();
-            padHint.Platforms = SBJB2TESupportedPlatforms.PS4;
-            padHint.Enable = false;
 
             root.SetActive(true);
         }
