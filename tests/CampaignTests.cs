@@ -270,6 +270,7 @@ namespace SBJB2TE.Tests
             using var session = new Session(seed: 1);
             GlobalManager.Instance.SinglePlayerFirstOpponentProgress = SBJB2TECharacters.KAMI;
             Play.EnterSinglePlayerMatch(session);
+            Assert.Equal(11, GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count); // Kami first, then all the others
             Assert.Equal(SBJB2TECountry.JAPAN, Play.Match.Location);
             AnimatedLayer layer = ArenaManager.Instance.AnimatedLayer;
             Assert.Equal("background_japan", layer.Background.sprite.name);

@@ -48,7 +48,7 @@ namespace SBJB2TE.Tests
         [Fact]
         public void EventModeEndsAfterItsMatchesTakesAnEmailAndPlaysTheEndingMovieForEachVisitor()
         {
-            using var session = new Session(seed: 3, eventMode: true, boot: false);
+            using var session = new Session(seed: 1, eventMode: true, boot: false);
             File.WriteAllText(Path.Combine(EngineHost.DataPath, "e.txt"), "2\n");
             session.Boot();
             Assert.Equal(2, GlobalManager.Instance.EventMatchesLimit);

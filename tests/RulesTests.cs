@@ -54,12 +54,19 @@ namespace SBJB2TE.Tests
             calls.Clear();
             SBJB2TEEventsManager.Send(GameEvent.NewRound, 2);
             Assert.Equal(new[] { "first", "late" }, calls);
+
+            // A listener that throws ends its send, and the next changes are applied at once again
+            SBJB2TEEventsManager.AddListener(GameEvent.EndMatch, (e, p) => throw new System.InvalidOperationException());
+            Assert.Throws<System.InvalidOperationException>(() => SBJB2TEEventsManager.Send(GameEvent.EndMatch));
+            SBJB2TEEventsManager.AddListener(GameEvent.EndMatch, (e, p) => Listener(calls, "after", true), SBJB2TEEventsManager.Priority.Highest);
+            Assert.True(SBJB2TEEventsManager.Send(GameEvent.EndMatch));
         }
 
         [Fact]
         public void DeckDealsEachCardOnceThenShufflesItself()
         {
             using var session = new Session(boot: false);
+            Assert.Equal("AC", DeckModule.GetNextCard()); // the new deck deals in order until it is shuffled
             DeckModule.Shuffle();
             List<string> first = Enumerable.Range(0, 52).Select(i => DeckModule.GetNextCard()).ToList();
             List<string> second = Enumerable.Range(0, 52).Select(i => DeckModule.GetNextCard()).ToList();

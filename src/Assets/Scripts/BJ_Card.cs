@@ -6,7 +6,7 @@ public static class DeckModule
 	private static readonly string[]	RANKS	= new string[] {"A", "2", "3", "4", "5", "6", "7", "8", "9", "X", "J", "Q", "K"};
 	private static readonly string[]	SUITS	= new string[] {"C", "D", "H", "S"};
 	private static string[]				ms_cards = null;
-	private static int					ms_lastDealtCard = -1;
+	private static int					ms_lastDealtCard = 0;
 	
 	static DeckModule()
 	{

@@ -70,7 +70,7 @@ public class SavedGame
             SinglePlayerProgress.Add(new KeyValuePair<SBJB2TECharacters, bool>(ePredefinedOpponentChar, false));
         }
 
-        int iRandomCharactersNr = myValidCharacters.Count;
+        int iRandomCharactersNr = SinglePlayerProgress.Count + myValidCharacters.Count;
         while (SinglePlayerProgress.Count < iRandomCharactersNr)
         {
             int iRandomSelectedCharacter = Random.Range(0, myValidCharacters.Count);

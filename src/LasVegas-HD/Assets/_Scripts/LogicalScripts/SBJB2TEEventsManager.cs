@@ -7,7 +7,7 @@ public static class SBJB2TEEventsManager
     private static Dictionary<GameEvent, List<Listener>> eventTable = new Dictionary<GameEvent, List<Listener>>();       //Added listeners
     private static int sendingMessage = 0;      //counter to check if we have an ongoing execution of any callback whilst adding or removing
     //pending objects either removed or added
-    private static Dictionary<Callback, GameEvent> listenersPendingToBeRemoved = new Dictionary<Callback, GameEvent>();
+    private static List<KeyValuePair<Callback, GameEvent>> listenersPendingToBeRemoved = new List<KeyValuePair<Callback, GameEvent>>();
     private static Dictionary<Listener, GameEvent> listenersPendingToBeAdded = new Dictionary<Listener, GameEvent>();
 
     public delegate bool Callback(GameEvent gameEvent, params object[] param);
@@ -62,7 +62,16 @@ public static class SBJB2TEEventsManager
     {
         if (sendingMessage > 0)
         {
-            listenersPendingToBeRemoved[handler] = gameEvent;
+            // a listener added during this dispatch is only dropped from the pending ones
+            foreach (var pendingListenerToAdd in listenersPendingToBeAdded)
+            {
+                if (pendingListenerToAdd.Key.callback == handler && pendingListenerToAdd.Value == gameEvent)
+                {
+                    listenersPendingToBeAdded.Remove(pendingListenerToAdd.Key);
+                    return;
+                }
+            }
+            listenersPendingToBeRemoved.Add(new KeyValuePair<Callback, GameEvent>(handler, gameEvent));
             return;
         }
 
@@ -93,26 +102,31 @@ public static class SBJB2TEEventsManager
         sendingMessage++;
         var eventConsumed = false;
 
-        foreach (var priority in (Priority[])Enum.GetValues(typeof(Priority)))
+        try
         {
-            foreach (var listener in listOfHandlers)
+            foreach (var priority in (Priority[])Enum.GetValues(typeof(Priority)))
             {
-                if (listener.priority != priority)
-                    continue;
+                foreach (var listener in listOfHandlers)
+                {
+                    if (listener.priority != priority)
+                        continue;
 
-                eventConsumed = listener.callback.Invoke(gameEvent, param);
-                if (listener.oneShot)
-                    RemoveListener(gameEvent, listener.callback);
+                    eventConsumed = listener.callback.Invoke(gameEvent, param);
+                    if (listener.oneShot)
+                        RemoveListener(gameEvent, listener.callback);
 
+                    if (eventConsumed)
+                        break;
+                }
                 if (eventConsumed)
                     break;
             }
-            if (eventConsumed)
-                break;
         }
-
-        sendingMessage--;
-        ProcessPendingListeners();
+        finally
+        {
+            sendingMessage--;
+            ProcessPendingListeners();
+        }
 
         return eventConsumed;
     }

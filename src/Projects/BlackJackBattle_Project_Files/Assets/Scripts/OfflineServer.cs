@@ -626,7 +626,7 @@ public class OfflineServer : MonoBehaviour
 
                         while (iBet < iTotalCash)
                         {
-                            int iRandom = UnityEngine.Random.Range(0, 4);
+                            int iRandom = UnityEngine.Random.Range(0, 5);
 
                             if (iRandom == 0 && ((iBet + iMinBet50) > iTotalCash))
                             {
@@ -733,7 +733,7 @@ public class OfflineServer : MonoBehaviour
 
             Card tClosedCard = tPlayer.GetCard(0, bIsMainHandActive);
             Card tOpenedCard = null;
-            if (tPlayer.TotalCardsInMainHand > 1)
+            if ((bIsMainHandActive ? tPlayer.TotalCardsInMainHand : tPlayer.TotalCardsInSplittedHand) == 2)
             {
                 tOpenedCard = tPlayer.GetCard(1, bIsMainHandActive);
             }
@@ -1020,7 +1020,7 @@ public class OfflineServer : MonoBehaviour
                             GlobalManager.Instance.SavedGameData.SinglePlayerProgress != null &&
                             GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count > 0)
                         {
-                            int iLastWinnedIndex = -1;
+                            int iLastWinnedIndex = GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count - 1;
                             for (int sppi = 0; sppi < GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count; sppi++)
                             {
                                 if (!GlobalManager.Instance.SavedGameData.SinglePlayerProgress[sppi].Value)
