@@ -25,7 +25,7 @@ namespace SBJB2TE.Tests
             using var session = new Session();
             Online.Start();
             GSTestServer.Answer("AroundMeLeaderboard", request => Page(request.GetString("leaderboardShortCode"), 1, 6));
-            GSTestServer.Answer("LeaderboardData", request => Page(request.GetString("leaderboardShortCode"), 7, 2));
+            GSTestServer.Answer("LeaderboardData", request => Page(request.GetString("leaderboardShortCode"), request.GetInt("offset").Value + 1, 2));
             Online.LogIn(session);
             session.Input("down", "return");
             session.Until(() => session.Selected == "Button_LeaderBoards", 1f, "the social buttons");
@@ -39,8 +39,12 @@ namespace SBJB2TE.Tests
             Assert.True(window.ForwardButton.activeSelf);
 
             session.Input("r");
-            Assert.Equal(6, GSTestServer.Sent.Last().GetInt("offset"));
-            session.Until(() => Cells(window).Contains("Player8"), 1f, "the next page");
+            Assert.Equal(5, GSTestServer.Sent.Last().GetInt("offset"));
+            session.Until(() => Cells(window).Contains("Player6"), 1f, "the next page");
+            session.Input("l"); // back to the top, not to the player's own place
+            Assert.Equal(".LeaderboardDataRequest", GSTestServer.Sent.Last().GetString("@class"));
+            Assert.Equal(0, GSTestServer.Sent.Last().GetInt("offset"));
+            session.Until(() => Cells(window).Contains("Player1"), 1f, "the first page");
             session.Input("y");
             Assert.Equal("DEFEATS_LEADERBOARD", GSTestServer.Sent.Last().GetString("leaderboardShortCode"));
 

@@ -91,6 +91,8 @@ public class LeaderboardsCanvasController : MonoBehaviour
         SBJB2TEEventsManager.RemoveListener( GameEvent.PressedButtonY, OnPressedY);
         SBJB2TEEventsManager.RemoveListener( GameEvent.PressedButtonL, OnPressedButtonL );
         SBJB2TEEventsManager.RemoveListener( GameEvent.PressedButtonR, OnPressedButtonR );
+        SBJB2TEEventsManager.RemoveListener( GameEvent.PressedLeft, OnPressedLeft );
+        SBJB2TEEventsManager.RemoveListener( GameEvent.PressedRight, OnPressedRight );
 		
         SBJB2TEEventsManager.RemoveListener( GameEvent.LeaderboardsGotRankListSuccess, OnLeaderboardsGotRankListSuccess);
         SBJB2TEEventsManager.RemoveListener( GameEvent.LeaderboardsGotRankListFails, OnLeaderboardsGotRankListFails);

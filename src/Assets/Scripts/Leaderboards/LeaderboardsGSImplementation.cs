@@ -155,16 +155,16 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
     }
     public void ForwardRankList(SBJB2TELeaderboards _kLeaderboard)
     {
-        m_lOffset += INTERNAL_ENTRIES_BY_PAGE;
+        m_lOffset += VISIBLE_ENTRIES_BY_PAGE;
 
         SparkRequestLeaderboard(_kLeaderboard);
     }
     public void RewindRankList(SBJB2TELeaderboards _kLeaderboard)
     {
-        m_lOffset -= INTERNAL_ENTRIES_BY_PAGE;
+        m_lOffset -= VISIBLE_ENTRIES_BY_PAGE;
 
-        if(m_lOffset < INTERNAL_ENTRIES_BY_PAGE)
-            m_lOffset = -1L;
+        if(m_lOffset < 0L)
+            m_lOffset = 0L;
 
         SparkRequestLeaderboard(_kLeaderboard);
     }
