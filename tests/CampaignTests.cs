@@ -169,8 +169,10 @@ namespace SBJB2TE.Tests
             session.Input("a");
             Play.UntilDealerShows(session);
             session.Step();
-            Assert.NotEqual(21, Play.Match.DealerHandValue);
-            Assert.Equal(850, Play.Me.Coins);
+            int dealer = Play.Match.DealerHandValue, hand = Play.Me.GetHandValue(true);
+            Assert.NotEqual(21, dealer);
+            Assert.True(hand <= 21 && (dealer > 21 || hand >= dealer), "the hand should win or push: " + hand + " against " + dealer);
+            Assert.Equal(1000 - 50 + (hand == dealer ? 0 : 100), Play.Me.Coins); // the insurance is lost, the hand is paid
             session.AssertNoExceptions();
         }
 

@@ -72,6 +72,11 @@ namespace SBJB2TE.Tests
             Online.MatchData("MATCH_FINISHED", string.Empty, winner: Online.RIVAL);
             Online.Update(session, () => Play.Me.MatchResult == SBJB2TEResultState.LOSER, "the defeat");
             Assert.Equal(1, Online.Sent("SUBMIT_RANKED_DEFEATS").GetInt("MARK_DEFEATS"));
+            var wins = new List<object>();
+            SBJB2TEEventsManager.AddListener(GameEvent.GameplayPlayerNotification, (e, p) => { if (SBJB2TEPlayerNotification.WIN.Equals(p[0])) wins.Add(p[1]); return false; });
+            session.Until(() => ArenaManager.Instance.LeaderboardsWindow.activeSelf, 10f, "the leaderboards after the match");
+            session.Step(3);
+            Assert.Empty(wins); // the rival's win was counted once, at the end of the match
             session.AssertNoExceptions();
         }
 

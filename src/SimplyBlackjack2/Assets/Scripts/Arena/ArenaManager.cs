@@ -430,6 +430,9 @@ public class ArenaManager : MonoBehaviour
         SBJB2TEEventsManager.RemoveListener(GameEvent.PressedLeft, OnPressedLeft);
         SBJB2TEEventsManager.RemoveListener(GameEvent.PressedLeftUp, OnPressedLeftUp);
 
+        SBJB2TEEventsManager.RemoveListener(GameEvent.StartMyPlayerAnimation, OnStartMyPlayerAnimation);
+        SBJB2TEEventsManager.RemoveListener(GameEvent.EndMyPlayerAnimation, OnEndMyPlayerAnimation);
+
         SoundManager.Instance.DestroySoundSource(m_ArenaManagerSoundSource);
     }
 
@@ -909,7 +912,7 @@ public class ArenaManager : MonoBehaviour
     public void OnPlayerWinMatch(Player player)
     {
 
-        if(player == null)
+        if(player == null || player.MatchResult == SBJB2TEResultState.WINNER)
         {
             return;
         }
@@ -1774,24 +1777,18 @@ public class ArenaManager : MonoBehaviour
             userID = GlobalManager.Instance.CurrentMatch.IsOnline ? player.ID : j.ToString();
             numHands = (player.TotalCardsInSplittedHand > 0) ? 2 : 1;
 
-            if (player.InsuranceBet > 0)
+            List<Card> dealerCards = GlobalManager.Instance.CurrentMatch.DealerCards;
+            if (player.InsuranceBet > 0 && SBJB2TEUtils.HasBlackjack(ref dealerCards))
             {
                 iBetFinalAmount = 0;
                 iBetFinalAmount -= player.Bet;
-
-                List<Card> dealerCards = GlobalManager.Instance.CurrentMatch.DealerCards;
-                if (SBJB2TEUtils.HasBlackjack(ref dealerCards))
-                {
-                    iBetFinalAmount += player.InsuranceBet * 2;
-                }
-                else
-                {
-                    iBetFinalAmount -= player.InsuranceBet;
-                }
+                iBetFinalAmount += player.InsuranceBet * 2;
             }
             else
             {
+                // Without the dealer's blackjack the insurance is lost and the hand is compared
                 iBetFinalAmount = 0;
+                iBetFinalAmount -= player.InsuranceBet;
                 for (int r = 0; r < 2; r++)
                 {
                     bool bMainHandValue = (r == 0);
