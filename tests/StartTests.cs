@@ -71,6 +71,7 @@ namespace SBJB2TE.Tests
 
             GlobalManager.Instance.ShowPopupWindow("WAITING_FOR_MATCH_MESSAGE", answers.Add, false, false, true, 2f);
             Assert.Null(Session.Find<Button>("Button_Accept"));
+            session.Input("a", "b"); // neither answer is offered
             session.Wait(1.5f);
             Assert.Equal(2, answers.Count);
             session.Wait(1f);

@@ -152,13 +152,15 @@ public class PopupMessage : MonoBehaviour {
 	#region Private Methods
 	private bool OnPressedA(GameEvent gameEvent, object[] param)
 	{
-		OnAcceptPressed ();
+		if (m_bCanAccept)
+			OnAcceptPressed ();
 		
 		return false;
 	}
 	private bool OnPressedB(GameEvent gameEvent, object[] param)
 	{
-		OnCancelPressed ();
+		if (m_bCanCancel)
+			OnCancelPressed ();
 		
 		return false;
 	}

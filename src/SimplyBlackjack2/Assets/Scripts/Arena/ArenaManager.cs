@@ -1715,7 +1715,7 @@ public class ArenaManager : MonoBehaviour
 
     public void OnMenuButton()
     {
-	    GlobalManager.Instance.ShowPopupWindow("ASK_RETURN_TO_MENU_MESSAGE", OnMenuButtonPopup);
+	    GlobalManager.Instance.ShowPopupWindow("ASK_RETURN_TO_MENU_MESSAGE", OnMenuButtonPopup, true, true);
     }
     
     public void OnChatButton()
