@@ -121,6 +121,10 @@ namespace SBJB2TE.Tests
             SBJB2TEEventsManager.Send(GameEvent.MusicVolumeChange, 0.8f);
             Assert.Equal(0.8f, MenusManager.Instance.MenusSoundSource.GetMusic().volume);
             Assert.Equal(0.25f, effect.volume);
+
+            SoundSource source = SoundManager.Instance.CreateSoundSource("[Sounds]", 2); // played before its Start
+            Assert.True(SoundManager.Instance.PlaySound(source, "SFX_Select", false));
+            Assert.True(source.IsPlaying("SFX_Select"));
             session.AssertNoExceptions();
         }
 

@@ -56,13 +56,13 @@ public class SoundManager : MonoBehaviour
 		SoundSource newSoundSource = objSoundSource.AddComponent<SoundSource>();
 		newSoundSource.Key = _strName;
 		newSoundSource.Channels = _iChannels;
-		m_vSoundSourcesDictionary.Add(_strName, newSoundSource);
+		m_vSoundSourcesDictionary[_strName] = newSoundSource;
 		return newSoundSource;
 	}
 
 	public void DestroySoundSource(SoundSource _soundSource)
 	{
-		if(m_vSoundSourcesDictionary.ContainsKey(_soundSource.Key))
+		if(!ReferenceEquals(_soundSource, null) && m_vSoundSourcesDictionary.ContainsKey(_soundSource.Key))
 		{
 			m_vSoundSourcesDictionary.Remove(_soundSource.Key);
 		}

@@ -65,6 +65,10 @@ public class SoundSource : MonoBehaviour
 
 	void Start()
 	{
+        // Already started by a sound played before the engine's Start
+        if (m_vPlayingClips != null)
+            return;
+
         SBJB2TEEventsManager.AddListener(GameEvent.FXVolumeChange, OnFXVolumeChange, false);
         SBJB2TEEventsManager.AddListener(GameEvent.MusicVolumeChange, OnMusicVolumeChange, false);
 
@@ -98,7 +102,7 @@ public class SoundSource : MonoBehaviour
             Debug.LogWarning("<b>[SoundSource] There are more AudioSources than Channels needed </b>");
 		}
 
-		m_vPlayingClips = new string[m_Channels];
+		m_vPlayingClips = new string[m_vSoundSources.Count];
 	}
 
     bool OnMusicVolumeChange(GameEvent gameEvent, object[] param)
@@ -158,6 +162,9 @@ public class SoundSource : MonoBehaviour
 
     void SetSoundInChannel(AudioClip _audioClip, ulong _uDelay, float _fPitch, float _fVolume, int _iPriority, bool loop, bool _bIsMusic)
     {
+        if (m_vPlayingClips == null)
+            Start();
+
         if(_audioClip != null)
         {
             if (_audioClip.loadState == AudioDataLoadState.Loaded || _audioClip.loadState == AudioDataLoadState.Loading)
