@@ -41,6 +41,19 @@ namespace SBJB2TE.Tests
         }
 
         [Fact]
+        public void WithTheServerDownTheOnlineMenuTriesToReconnectEveryTwoSecondsThenSaysSo()
+        {
+            using var session = new Session();
+            OpenOnlineMenu(session);
+            session.Wait(12f);
+            Assert.Equal("CONNECTING_SERVER_MESSAGE", GlobalManager.Instance.GetPopupTextKey());
+            session.Until(() => GlobalManager.Instance.GetPopupTextKey() == "CONNECTING_SERVER_TIMEOUT_MESSAGE", 8f, "the timeout");
+            Assert.Equal(9, session.Log.Count(l => l.Contains("Reconnecting...")));
+            session.Until(() => MenusManager.Instance.mainMenu.activeInHierarchy, 1f, "the main menu");
+            session.AssertNoExceptions();
+        }
+
+        [Fact]
         public void RegisteringLogsInAndAnOutdatedBuildIsAskedToUpdate()
         {
             using var session = new Session();

@@ -101,6 +101,10 @@ public class InputManager : MonoBehaviour
 
             DontDestroyOnLoad(this.gameObject);
         }
+        else
+        {
+            Destroy(gameObject);
+        }
         m_fOldHorizontalInput = 0.0f;
         m_fOldVerticalInput = 0.0f;
 
@@ -436,8 +440,8 @@ public class InputManager : MonoBehaviour
         if (distance > DragDropMinDistance)
         {
             SBJB2TEEventsManager.Send(GameEvent.EndDrag, position);
-            m_DragInitialPosition = Vector3.zero;
         }
+        m_DragInitialPosition = Vector3.zero;
     }
 
     public void OnPointerEnter(GameObject _gameObject)

@@ -12,7 +12,7 @@ public class OnlineMenu : MonoBehaviour {
 
   void OnEnable(){
     Debug.Log("<b>[OnlineMenu][Online] Checking connection...");
-    m_bOnlineIsReady = MenusManager.Instance.OnlineCheckReconnectAuthenthicate();
+    m_bOnlineIsReady = GameSparks.Core.GS.Available && GameSparks.Core.GS.Authenticated;
     m_fReconnectCheckTimer = ReconnectCheckTime;
   }
   
@@ -22,7 +22,7 @@ public class OnlineMenu : MonoBehaviour {
       m_fReconnectCheckTimer -= Time.deltaTime;
     }else{
       m_fReconnectCheckTimer = ReconnectCheckTime;
-      m_bOnlineIsReady = MenusManager.Instance.OnlineCheckReconnectAuthenthicate();
+      m_bOnlineIsReady = GameSparks.Core.GS.Available && GameSparks.Core.GS.Authenticated;
     }
 
     //Test if results are ok, so then we can start finding a match...

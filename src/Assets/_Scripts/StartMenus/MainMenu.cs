@@ -151,7 +151,7 @@ public class MainMenu : MonoBehaviour
 	{
 		Button newButton = null;
 		
-		if ( currentButtons.Length >= 1 )
+		if ( currentButtons != null && currentButtons.Length >= 1 )
 		{
 			if ( focusedButton != null )
 			{
@@ -164,11 +164,14 @@ public class MainMenu : MonoBehaviour
 					}
 				}
 			}
-			else
+			if ( newButton == null )
 			{
 				newButton = currentButtons[0];
 			}
-			RefreshFocusedButton( newButton.gameObject );
+			if ( newButton != null )
+			{
+				RefreshFocusedButton( newButton.gameObject );
+			}
 		}
 
 		return false; // Not consume this event since it will only be processed if a pop window isn't open
@@ -178,7 +181,7 @@ public class MainMenu : MonoBehaviour
 	{
 		Button newButton = null;
 		
-		if ( currentButtons.Length >= 1 )
+		if ( currentButtons != null && currentButtons.Length >= 1 )
 		{
 			if ( focusedButton != null )
 			{
@@ -191,11 +194,14 @@ public class MainMenu : MonoBehaviour
 					}
 				}
 			}
-			else
+			if ( newButton == null )
 			{
 				newButton = currentButtons[currentButtons.Length - 1];
 			}
-			RefreshFocusedButton( newButton.gameObject );
+			if ( newButton != null )
+			{
+				RefreshFocusedButton( newButton.gameObject );
+			}
 		}
 				
 		return false; // Not consume this event since it will only be processed if a pop window isn't open
