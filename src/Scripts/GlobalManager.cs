@@ -270,7 +270,7 @@ public class GlobalManager : MonoBehaviour
             // Read the matches limit from the file.
             try
             {
-                System.IO.TextReader file = new System.IO.StreamReader(Application.dataPath + "/e.txt");
+                using System.IO.TextReader file = new System.IO.StreamReader(Application.dataPath + "/e.txt");
                 if (file != null)
                 {
                     int fileRead = int.Parse(file.ReadLine());

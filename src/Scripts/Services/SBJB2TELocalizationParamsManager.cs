@@ -51,6 +51,7 @@ public class SBJB2TELocalizationParamsManager : MonoBehaviour, ILocalizationPara
 		if(oLocalize == null)
 		{
 			oLocalize = _target.AddComponent<Localize>();
+			oLocalize.Term = _TermName;
 		}
 
 		LocalizationParamsManager oParamManager = _target.GetComponent<LocalizationParamsManager>();

@@ -87,6 +87,10 @@ public class GamersNetworkManager : MonoBehaviour
             instance = this;
             DontDestroyOnLoad(gameObject);
         }
+        else
+        {
+            Destroy(gameObject);
+        }
     }
 
     // Use this for initialization
@@ -156,11 +160,10 @@ public class GamersNetworkManager : MonoBehaviour
                     }
                 }
 
-            }
-            
-            SBJB2TEEventsManager.AddListener(GameEvent.UnlockAchievement, OnUnlockAchievement);
+                SBJB2TEEventsManager.AddListener(GameEvent.UnlockAchievement, OnUnlockAchievement);
 
-            m_firstRun = false;
+                m_firstRun = false;
+            }
 
         }else
         {

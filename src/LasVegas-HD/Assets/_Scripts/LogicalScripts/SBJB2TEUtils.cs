@@ -543,7 +543,7 @@ public static class SBJB2TEUtils
             }
             else
             {
-                GameObject firstDisplayedCardGO = _TargetCards.Count > _iDisplayedCards && _iDisplayedCards >= 1 ? _TargetCards[0] : null;
+                GameObject firstDisplayedCardGO = _TargetCards.Count >= _iDisplayedCards && _iDisplayedCards >= 1 ? _TargetCards[0] : null;
 
                 if (firstDisplayedCardGO != null)
                 {
@@ -576,7 +576,7 @@ public static class SBJB2TEUtils
             
             if (isAtRight)
             {
-                GameObject firstDisplayedCardGO = _TargetCards.Count > _iDisplayedCards && _iDisplayedCards >= 1 ? _TargetCards[0] : null;
+                GameObject firstDisplayedCardGO = _TargetCards.Count >= _iDisplayedCards && _iDisplayedCards >= 1 ? _TargetCards[0] : null;
 
                 if (firstDisplayedCardGO != null)
                 {
@@ -930,6 +930,12 @@ public static class SBJB2TEUtils
         while (tempCopyString.Length > _lineLength)
         {
             lastSplit = GetIndexOfLastWhiteSpace(tempCopyString, _lineLength);
+            if (lastSplit < 0)
+            {
+                // no space to split at: the line is cut at its length
+                lastSplit = _lineLength;
+                tempCopyString = tempCopyString.Insert(lastSplit, " ");
+            }
             newString += tempCopyString.Substring(0, lastSplit) + '\n';
             tempCopyString = tempCopyString.Substring(lastSplit+1);
         }
