@@ -35,8 +35,13 @@ namespace SBJB2TE.Tests
             GameObject wheel = ArenaManager.Instance.SpinWheelWindow;
             session.Until(() => wheel.activeSelf, 10f, "the spin wheel");
             Assert.Equal(0, Play.Me.Coins);
+            SpinWheelCanvasController controller = wheel.GetComponent<SpinWheelCanvasController>();
+            session.Input("a"); // the blank screen has no item's colour under the arrow
+            Assert.False(controller.SpinButtonGO.activeSelf);
+            session.Until(() => controller.SpinButtonGO.activeSelf, 10f, "the wheel ready again");
+            Assert.Equal(0, Play.Me.Coins);
             SpinWheelItem item = SBJB2TE.Host.Game.WheelItems[3];
-            Vector3 arrow = wheel.GetComponent<SpinWheelCanvasController>().RewardReference.transform.position;
+            Vector3 arrow = controller.RewardReference.transform.position;
             EngineHost.PaintScreen((int)arrow.x - 20, (int)arrow.y - 20, 40, 40, item.Color);
             session.Input("a");
             session.Until(() => Play.Me.Coins == item.Coins, 10f, "the reward");

@@ -121,12 +121,17 @@ public class SpinWheelCanvasController : MonoBehaviour
                     && (spinWheelItemByColor.Color.b - ColorSafetyFactor < pixelColor.b && pixelColor.b < spinWheelItemByColor.Color.b + ColorSafetyFactor)
                     && ArenaManager.isLoaded)
                 {
+                    Destroy(myTexture);
                     ArenaManager.Instance.OnSpinWheelReward(spinWheelItemByColor.Coins);
                     yield break;
                   }
              }
         }
-        
+
+        // No item's colour under the arrow: the wheel can be spun again
+        Destroy(myTexture);
+        m_bIsReady = true;
+        SpinButtonGO.SetActive(true);
     }
 
     bool OnPressedA(GameEvent gameEvent, object[] param)

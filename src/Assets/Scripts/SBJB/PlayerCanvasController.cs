@@ -911,7 +911,7 @@ public class PlayerCanvasController : MonoBehaviour {
 						if( m_currentDealAnimation == null && TweenManager.isLoaded ) {
 							OnInitDealAnimation(lastAssignedGO);
 							
-							TweenManager.Instance.PlayDealAnimation(lastAssignedGO, ArenaManager.Instance.DeckReference, delegate {
+							m_currentDealAnimation = TweenManager.Instance.PlayDealAnimation(lastAssignedGO, ArenaManager.Instance.DeckReference, delegate {
 								// Special check for new round when dealing from left to right in round start
 								OnCompleteDealAnimation(lastAssignedGO, iLastAssignedCardIndex, lastAssignedCard, bLastAssignedIsMainHand);
 							});

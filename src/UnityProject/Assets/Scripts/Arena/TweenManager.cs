@@ -401,7 +401,7 @@ public class TweenManager : MonoBehaviour {
 			Debug.Log ("Destroying current LayeralDisplay.Display animation...");
 		}
 
-		rectTransform.DOAnchorPosX (LateralDisplayInitialPosX, LateralDisplayTextDuration);
+		rectTransform.DOAnchorPosX (LateralDisplayInitialPosX, LateralDisplayDuration);
 	}
 
 	public void PlayStampAnimation (GameObject _targetGO) {
