@@ -34,7 +34,7 @@ public static class DeckModule
         int iOtherCard;
         string strOtherCardData;
 
-        for (int iShuffeIterator = 0; iShuffeIterator < _times; ++iShuffeIterator)
+        for (int iShuffleIterator = 0; iShuffleIterator < _times; ++iShuffleIterator)
         {
             for (int iCardIterator = 0; iCardIterator < ms_cards.Length; ++iCardIterator)
             {

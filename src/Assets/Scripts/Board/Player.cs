@@ -79,20 +79,20 @@ public class Player
 	}
 	public int GetHandValue(bool _bMainHand)
 	{
-		List<Card> _hand = (_bMainHand) ? m_vMainHandCards : m_vSplittedHandCards;
+		List<Card> hand = (_bMainHand) ? m_vMainHandCards : m_vSplittedHandCards;
 
-		return SBJB2TEUtils.GetHandValue(_hand);
+		return SBJB2TEUtils.GetHandValue(hand);
 	}
     public bool HasBlackjack()
     {
-        List<Card> _hand = null;
+        List<Card> hand = null;
         if(IsSitting &&
             IsMainHandActive &&
             m_vMainHandCards.Count == 2 && 
            m_vSplittedHandCards.Count == 0)
-            _hand = m_vMainHandCards;
+            hand = m_vMainHandCards;
 
-        return SBJB2TEUtils.HasBlackjack(ref _hand);
+        return SBJB2TEUtils.HasBlackjack(ref hand);
     }
 	public void SitOnTable(int _iTableSlot)
 	{

@@ -40,14 +40,14 @@ public class SavedGame
             MySinglePlayerCharacter = _kSelectedCharacter;
         }
 
-        // Fill all available characters except the player character, BEN and PAULO
+        // Fill all available characters except the player character, TONY and PAULO
         List<SBJB2TECharacters> myValidCharacters = new List<SBJB2TECharacters>();
         SBJB2TECharacters ePredefinedOpponentChar = SBJB2TECharacters.TOTAL_CHARACTERS;
         if(GlobalManager.isLoaded && GlobalManager.Instance.IsEditorOrVersionBeta)
         {
             ePredefinedOpponentChar = GlobalManager.Instance.SinglePlayerFirstOpponentProgress;
         }
-        for (int i = 0; i < 12; ++i)
+        for (int i = 0; i < (int)SBJB2TECharacters.TOTAL_CHARACTERS; ++i)
         {
             SBJB2TECharacters eChar = (SBJB2TECharacters)i;
 
@@ -289,12 +289,12 @@ public class SavedGame
                     SinglePlayerProgress.Add(new KeyValuePair<SBJB2TECharacters, bool>(character, bDefeated));
                 }
 
-                int iSinglePlayerOpponentsCount = reader.ReadInt32();
-                for (int i = 0; i < iSinglePlayerOpponentsCount; ++i)
+                int iUnlockedCharactersCount = reader.ReadInt32();
+                for (int i = 0; i < iUnlockedCharactersCount; ++i)
                 {
                     SBJB2TECharacters character = (SBJB2TECharacters)reader.ReadInt32();
-                    bool bLocked = reader.ReadBoolean();
-                    UnlockedCharacters[i] = new KeyValuePair<SBJB2TECharacters, bool>(character, bLocked); //true = unlocked for 'i' index in list
+                    bool bUnlocked = reader.ReadBoolean();
+                    UnlockedCharacters[i] = new KeyValuePair<SBJB2TECharacters, bool>(character, bUnlocked); //true = unlocked for 'i' index in list
                 }
 
                 // Achievements
@@ -308,7 +308,7 @@ public class SavedGame
                 {
                     this.AchievementsProgress.CompletedCountries[i] = reader.ReadBoolean();
                 }
-                this.AchievementsProgress.NumberOfWonMatches = (short)reader.ReadInt16();
+                this.AchievementsProgress.NumberOfWonMatches = reader.ReadInt16();
 
                 reader.Close();
             }

@@ -593,12 +593,12 @@ public class OfflineServer : MonoBehaviour
                         float fEconomyBet = m_fAIBetEconomy;
                         if (GlobalManager.isLoaded)
                         {
-                            int iCurrentRound = (GlobalManager.Instance.RoundMax - (GlobalManager.Instance.CurrentMatch.NumRound));
+                            int iRoundsLeft = (GlobalManager.Instance.RoundMax - (GlobalManager.Instance.CurrentMatch.NumRound));
                             if (!GlobalManager.Instance.IsEditorOrVersionBeta || !CheatForceCustomAIValues)
                             {
-                                if (iCurrentRound >= GlobalManager.Instance.RoundsLeftDiscount && tMyPlayer.Coins >= tPlayer.Coins)
+                                if (iRoundsLeft >= GlobalManager.Instance.RoundsLeftDiscount && tMyPlayer.Coins >= tPlayer.Coins)
                                 {
-                                    fEconomyBet = fEconomyBet - (m_fAIBetEconomy / iCurrentRound);
+                                    fEconomyBet = fEconomyBet - (m_fAIBetEconomy / iRoundsLeft);
                                     if (fEconomyBet <= 0)
                                     {
                                         fEconomyBet = UnityEngine.Random.Range(0f, 0.25f);
@@ -621,7 +621,7 @@ public class OfflineServer : MonoBehaviour
                             fTotal = 1;
                         }
 
-                        int iTotalCash = (int)((float)tPlayer.Coins / fTotal);
+                        int iTotalCash = (int)(tPlayer.Coins / fTotal);
                         iTotalCash = iTotalCash - (iTotalCash % iMinBet50);
 
                         while (iBet < iTotalCash)
@@ -703,14 +703,14 @@ public class OfflineServer : MonoBehaviour
         }
         else
         {
-            char cDealerLastCard = (char)0;
+            char cDealerUpCard = (char)0;
 
             if (GlobalManager.Instance.CurrentMatch.DealerCards.Count > 0)
             {
-                cDealerLastCard = SBJB2TEUtils.CardCharFromType(GlobalManager.Instance.CurrentMatch.DealerCards[0].Type);
-                if (cDealerLastCard == 'J' || cDealerLastCard == 'Q' || cDealerLastCard == 'K')
+                cDealerUpCard = SBJB2TEUtils.CardCharFromType(GlobalManager.Instance.CurrentMatch.DealerCards[0].Type);
+                if (cDealerUpCard == 'J' || cDealerUpCard == 'Q' || cDealerUpCard == 'K')
                 {
-                    cDealerLastCard = 'X';
+                    cDealerUpCard = 'X';
                 }
             }
 
@@ -746,23 +746,23 @@ public class OfflineServer : MonoBehaviour
                 {
                     int closedValue = tClosedCard.Value;
                     int openedValue = tOpenedCard.Value;
-                    sKey = (closedValue == 1 ? "A" : closedValue.ToString()) + "," + (openedValue == 1 ? "A" : openedValue.ToString()) + "|" + cDealerLastCard;
+                    sKey = (closedValue == 1 ? "A" : closedValue.ToString()) + "," + (openedValue == 1 ? "A" : openedValue.ToString()) + "|" + cDealerUpCard;
                 }
                 else if (tClosedCard.Type == SBJB2TECardType.ACE && tOpenedCard.Value <= 8)
                 {
                     int openedValue = tOpenedCard.Value;
-                    sKey = "A," + (openedValue == 1 ? "A" : openedValue.ToString()) + "|" + cDealerLastCard;
+                    sKey = "A," + (openedValue == 1 ? "A" : openedValue.ToString()) + "|" + cDealerUpCard;
                 }
                 else if (tOpenedCard.Type == SBJB2TECardType.ACE && tClosedCard.Value <= 8)
                 {
                     int closedValue = tClosedCard.Value;
-                    sKey = "A," + (closedValue == 1 ? "A" : closedValue.ToString()) + "|" + cDealerLastCard;
+                    sKey = "A," + (closedValue == 1 ? "A" : closedValue.ToString()) + "|" + cDealerUpCard;
                 }
             }
 
             if (string.Empty.Equals(sKey))
             {
-                sKey = tPlayer.GetHandValue(bIsMainHandActive) + "|" + cDealerLastCard;
+                sKey = tPlayer.GetHandValue(bIsMainHandActive) + "|" + cDealerUpCard;
             }
 
             SBJB2TEAIDecisions eDecision = m_vBehaviourDictionary[sKey];
@@ -963,9 +963,8 @@ public class OfflineServer : MonoBehaviour
             }
         }
 
-        SBJB2TECountry kCountry = GlobalManager.Instance.MyLocation;
 
-        tMatch.SetLocation(kCountry);
+        tMatch.SetLocation(GlobalManager.Instance.MyLocation);
 
         return tMatch;
     }
@@ -1021,11 +1020,11 @@ public class OfflineServer : MonoBehaviour
                             GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count > 0)
                         {
                             int iLastWinnedIndex = GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count - 1;
-                            for (int sppi = 0; sppi < GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count; sppi++)
+                            for (int iProgressIndex = 0; iProgressIndex < GlobalManager.Instance.SavedGameData.SinglePlayerProgress.Count; iProgressIndex++)
                             {
-                                if (!GlobalManager.Instance.SavedGameData.SinglePlayerProgress[sppi].Value)
+                                if (!GlobalManager.Instance.SavedGameData.SinglePlayerProgress[iProgressIndex].Value)
                                 {
-                                    iLastWinnedIndex = sppi;
+                                    iLastWinnedIndex = iProgressIndex;
                                     break;
                                 }
                             }
@@ -1128,7 +1127,7 @@ public class OfflineServer : MonoBehaviour
 
     public void AssignCardToPlayer(int _playerId)
     {
-        Player tOtherPlayer = GlobalManager.Instance.CurrentMatch.GetPlayerByUserID(_playerId.ToString());
+        Player tPlayer = GlobalManager.Instance.CurrentMatch.GetPlayerByUserID(_playerId.ToString());
 
         Card crdAssigned = null;
 
@@ -1141,15 +1140,15 @@ public class OfflineServer : MonoBehaviour
                     do
                     {
                         crdAssigned = new Card(DeckModule.GetNextCard());
-                    } while ((tOtherPlayer.IsMainHandActive && tOtherPlayer.TotalCardsInMainHand == 0 && crdAssigned.Type != SBJB2TECardType.ACE));
-                } while (tOtherPlayer.TotalCardsInMainHand == 1 && (crdAssigned.Type != SBJB2TECardType.J && crdAssigned.Type != SBJB2TECardType.K && crdAssigned.Type != SBJB2TECardType.Q));
+                    } while (tPlayer.IsMainHandActive && tPlayer.TotalCardsInMainHand == 0 && crdAssigned.Type != SBJB2TECardType.ACE);
+                } while (tPlayer.TotalCardsInMainHand == 1 && (crdAssigned.Type != SBJB2TECardType.J && crdAssigned.Type != SBJB2TECardType.K && crdAssigned.Type != SBJB2TECardType.Q));
             }
             else if (CheatForceMyPlayerInitialSplit)
             {
                 do
                 {
                     crdAssigned = new Card(DeckModule.GetNextCard());
-                } while (tOtherPlayer.IsMainHandActive && (tOtherPlayer.TotalCardsInSplittedHand == 0 && (tOtherPlayer.TotalCardsInMainHand == 1 && crdAssigned.Type != tOtherPlayer.GetCard(0, true).Type)));
+                } while (tPlayer.IsMainHandActive && (tPlayer.TotalCardsInSplittedHand == 0 && (tPlayer.TotalCardsInMainHand == 1 && crdAssigned.Type != tPlayer.GetCard(0, true).Type)));
             }
         }
 
@@ -1158,9 +1157,9 @@ public class OfflineServer : MonoBehaviour
             crdAssigned = new Card(DeckModule.GetNextCard());
         }
 
-        tOtherPlayer.AddCard(crdAssigned, tOtherPlayer.IsMainHandActive);
+        tPlayer.AddCard(crdAssigned, tPlayer.IsMainHandActive);
 
-        SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.ASSIGNED_CARD, tOtherPlayer.ID, (tOtherPlayer.IsMainHandActive ? tOtherPlayer.TotalCardsInMainHand - 1 : tOtherPlayer.TotalCardsInSplittedHand - 1), tOtherPlayer.IsMainHandActive);
+        SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.ASSIGNED_CARD, tPlayer.ID, (tPlayer.IsMainHandActive ? tPlayer.TotalCardsInMainHand - 1 : tPlayer.TotalCardsInSplittedHand - 1), tPlayer.IsMainHandActive);
     }
 
     public void AssignCardToDealer()
@@ -1201,12 +1200,12 @@ public class OfflineServer : MonoBehaviour
 
     public void Split(int _iPlayerIndex)
     {
-        Player tOtherPlayer = GlobalManager.Instance.CurrentMatch.GetPlayerByUserID(_iPlayerIndex.ToString());
-        Card crdFirst = tOtherPlayer.GetCard(0, true);
-        Card crdSecond = tOtherPlayer.GetCard(1, true);
-        tOtherPlayer.ClearMainHand();
-        tOtherPlayer.AddCard(crdFirst, true);
-        tOtherPlayer.AddCard(crdSecond, false);
+        Player tPlayer = GlobalManager.Instance.CurrentMatch.GetPlayerByUserID(_iPlayerIndex.ToString());
+        Card crdFirst = tPlayer.GetCard(0, true);
+        Card crdSecond = tPlayer.GetCard(1, true);
+        tPlayer.ClearMainHand();
+        tPlayer.AddCard(crdFirst, true);
+        tPlayer.AddCard(crdSecond, false);
     }
 
     internal void KickOutAllPlayers()

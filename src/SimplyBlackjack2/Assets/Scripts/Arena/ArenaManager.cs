@@ -154,7 +154,7 @@ public class ArenaManager : MonoBehaviour
 
         if (SBJB2TECardSuit.SPADES == _suit) { return SpadesCardSprites[(int)_type - 1]; }
 
-        Debug.LogError("<b>[ArenaManager]</b> Card sprite not found! Suite=" + _suit.ToString() + " Type=" + _type.ToString()); ;
+        Debug.LogError("<b>[ArenaManager]</b> Card sprite not found! Suite=" + _suit.ToString() + " Type=" + _type.ToString());
         return null;
     }
 
@@ -745,17 +745,17 @@ public class ArenaManager : MonoBehaviour
         if (GlobalManager.Instance.CurrentMatch.MatchType == SBJB2TEMatchType.SINGLE_PLAYER || GlobalManager.Instance.CurrentMatch.MatchType == SBJB2TEMatchType.VS_UNRANKED ||
            GlobalManager.Instance.CurrentMatch.MatchType == SBJB2TEMatchType.WORLD_CHAMPIONSHIP || GlobalManager.Instance.IsWarmUpEnabled)
         {
-            Selectable templateTaunt = TauntButton.GetComponent<Selectable>();
-            if (templateTaunt != null)
+            Selectable tauntSelectable = TauntButton.GetComponent<Selectable>();
+            if (tauntSelectable != null)
             {
-                bool bMyPlayerIsAnimatedAndCoolDown = !m_bIsMyPlayerAnimated && m_fTauntCooldown <= 0;
-                RefreshUIComponentAvailability(TauntButton.GetComponent<Image>(), bMyPlayerIsAnimatedAndCoolDown);
-                templateTaunt.interactable = bMyPlayerIsAnimatedAndCoolDown;
+                bool bCanTaunt = !m_bIsMyPlayerAnimated && m_fTauntCooldown <= 0;
+                RefreshUIComponentAvailability(TauntButton.GetComponent<Image>(), bCanTaunt);
+                tauntSelectable.interactable = bCanTaunt;
 
                 Image[] tauntButtonImages = TauntButton.GetComponentsInChildren<Image>();
                 foreach (Image img in tauntButtonImages)
                 {
-                    RefreshUIComponentAvailability(img, bMyPlayerIsAnimatedAndCoolDown);
+                    RefreshUIComponentAvailability(img, bCanTaunt);
                 }
             }
         }
@@ -896,10 +896,10 @@ public class ArenaManager : MonoBehaviour
 
         if (DebugOverlayNotificationKeyCode != KeyCode.None && Input.GetKeyDown(DebugOverlayNotificationKeyCode))
         {
-            int newRound = GlobalManager.Instance.CurrentMatch != null ? GlobalManager.Instance.RoundMax - GlobalManager.Instance.CurrentMatch.NumRound : 0;
+            int roundsLeft = GlobalManager.Instance.CurrentMatch != null ? GlobalManager.Instance.RoundMax - GlobalManager.Instance.CurrentMatch.NumRound : 0;
             if (TweenManager.isLoaded)
             {
-                TweenManager.Instance.PlayLateralDisplayAnimation(RoundLeftDisplay, newRound);
+                TweenManager.Instance.PlayLateralDisplayAnimation(RoundLeftDisplay, roundsLeft);
             }     
         }
 
@@ -1134,8 +1134,8 @@ public class ArenaManager : MonoBehaviour
                     strMusic = "SBJB2TE_Albania_theme";
                     strResourceFolder = "albania";
                     strResourceTexture = "albania";
-                    AnimatedLayer.SetAnimatedBackgroundTimming(0, new float[3] { 7.0f / AnimatedLayer.TimmingFPS, 7.0f / AnimatedLayer.TimmingFPS, FORCE_UPDATE_TIME / AnimatedLayer.TimmingFPS }, 0.0f);
-                    AnimatedLayer.SetBlinkingTimming(0, WAIT_FOR_MATCH_RESULT_TIME, 5.0f, 0.0f);
+                    AnimatedLayer.SetAnimatedBackgroundTimming(0, new float[3] { 7.0f / AnimatedLayer.TimmingFPS, 7.0f / AnimatedLayer.TimmingFPS, 15.0f / AnimatedLayer.TimmingFPS }, 0.0f);
+                    AnimatedLayer.SetBlinkingTimming(0, 1.5f, 5.0f, 0.0f);
                     break;
 
                 case SBJB2TECountry.AUSTRALIA:
@@ -1198,8 +1198,8 @@ public class ArenaManager : MonoBehaviour
 
     private void RefreshUIComponentAvailability(MaskableGraphic uiComponent, bool isInteractable)
     {
-        Color SetColor = uiComponent.color;
-        uiComponent.color = (isInteractable) ? new Color(SetColor.r, SetColor.g, SetColor.b, 1.0f) : new Color(SetColor.r, SetColor.g, SetColor.b, 0.5f);
+        Color currentColor = uiComponent.color;
+        uiComponent.color = (isInteractable) ? new Color(currentColor.r, currentColor.g, currentColor.b, 1.0f) : new Color(currentColor.r, currentColor.g, currentColor.b, 0.5f);
     }
 
     public void ShowHideYourBet(bool _bVisible)
@@ -1258,9 +1258,9 @@ public class ArenaManager : MonoBehaviour
                 Player playerLocal = GlobalManager.Instance.CurrentMatch.GetPlayerByUserID(GlobalManager.Instance.MyID);
                 if (playerLocal != null && playerLocal.Coins > 0)
                 {
-                    int recalculateCoins = playerLocal.Coins - m_iYourBet;
+                    int iRemainingCoins = playerLocal.Coins - m_iYourBet;
 
-                    if (recalculateCoins > 0)
+                    if (iRemainingCoins > 0)
                     {
                         AllInGO.SetActive(true);
                     }
@@ -1270,7 +1270,7 @@ public class ArenaManager : MonoBehaviour
                         AcceptBetGO.GetComponent<Button>().Select();
                     }
 
-                    if (recalculateCoins >= 50)
+                    if (iRemainingCoins >= 50)
                     {
                         Coin50.SetActive(_bVisible);
                     }
@@ -1279,7 +1279,7 @@ public class ArenaManager : MonoBehaviour
                         Coin50.SetActive(false);
                     }
 
-                    if (recalculateCoins >= 100)
+                    if (iRemainingCoins >= 100)
                     {
                         Coin100.SetActive(_bVisible);
                     }
@@ -1287,7 +1287,7 @@ public class ArenaManager : MonoBehaviour
                     {
                         Coin100.SetActive(false);
                     }
-                    if (recalculateCoins >= 200)
+                    if (iRemainingCoins >= 200)
                     {
                         Coin200.SetActive(_bVisible);
                     }
@@ -1296,7 +1296,7 @@ public class ArenaManager : MonoBehaviour
                         Coin200.SetActive(false);
                     }
 
-                    if (recalculateCoins >= 500)
+                    if (iRemainingCoins >= 500)
                     {
                         Coin500.SetActive(_bVisible);
                     }
@@ -1305,7 +1305,7 @@ public class ArenaManager : MonoBehaviour
                         Coin500.SetActive(false);
                     }
 
-                    if (recalculateCoins >= 1000)
+                    if (iRemainingCoins >= 1000)
                     {
                         Coin1000.SetActive(_bVisible);
                     }
@@ -1655,7 +1655,7 @@ public class ArenaManager : MonoBehaviour
                 GameObject gameObjectPrefab = AnimatedCoins[i];
                 for (int j = 0; j < iNumCoins; j++)
                 {
-                    GameObject cloneAnimatedCoin = Instantiate(gameObjectPrefab) as GameObject;
+                    GameObject cloneAnimatedCoin = Instantiate(gameObjectPrefab);
                     cloneAnimatedCoin.SetActive(true);
                     cloneAnimatedCoin.transform.SetParent(AnimatedCoinReferences[i].transform);
 
@@ -1791,17 +1791,17 @@ public class ArenaManager : MonoBehaviour
                 iBetFinalAmount -= player.InsuranceBet;
                 for (int r = 0; r < 2; r++)
                 {
-                    bool bMainHandValue = (r == 0);
+                    bool bMainHand = (r == 0);
 
                     if (numHands == 1 && r == 1) { break; }
 
-                    if (player.GetHandValue(bMainHandValue) > 21)
+                    if (player.GetHandValue(bMainHand) > 21)
                     {
                         iBetFinalAmount -= player.Bet / numHands;
                         continue;
                     }
 
-                    if (GlobalManager.Instance.CurrentMatch.DealerHandValue > 21 || player.GetHandValue(bMainHandValue) > GlobalManager.Instance.CurrentMatch.DealerHandValue)
+                    if (GlobalManager.Instance.CurrentMatch.DealerHandValue > 21 || player.GetHandValue(bMainHand) > GlobalManager.Instance.CurrentMatch.DealerHandValue)
                     {
                         if (player.HasBlackjack())
                         {
@@ -1814,7 +1814,7 @@ public class ArenaManager : MonoBehaviour
                         continue;
                     }
 
-                    if (player.GetHandValue(bMainHandValue) < GlobalManager.Instance.CurrentMatch.DealerHandValue)
+                    if (player.GetHandValue(bMainHand) < GlobalManager.Instance.CurrentMatch.DealerHandValue)
                     {
                         iBetFinalAmount -= player.Bet / numHands;
                     }
@@ -1830,21 +1830,21 @@ public class ArenaManager : MonoBehaviour
 
             if (iBetFinalAmount > 0)
             {
-                int sublime = iBetFinalAmount;
+                int iWonAmount = iBetFinalAmount;
                 if (!GlobalManager.Instance.CurrentMatch.IsOnline && !GlobalManager.Instance.IsWarmUpEnabled)
                 {
-                    player.Coins += sublime;
+                    player.Coins += iWonAmount;
                 }
 
-                SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.WIN, userID, System.Math.Abs(sublime));
+                SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.WIN, userID, System.Math.Abs(iWonAmount));
             }
             else if (iBetFinalAmount < 0)
             {
-                int sublime = System.Math.Abs(iBetFinalAmount);
+                int iLostAmount = System.Math.Abs(iBetFinalAmount);
 
                 if (!GlobalManager.Instance.CurrentMatch.IsOnline && !GlobalManager.Instance.IsWarmUpEnabled)
                 {
-                    player.Coins -= sublime;
+                    player.Coins -= iLostAmount;
 
                     player.Coins = System.Math.Max(0, player.Coins);
 
@@ -1852,11 +1852,11 @@ public class ArenaManager : MonoBehaviour
 
                 if (player.Coins == 0)
                 {
-                    SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.DEFEATED, userID, sublime);
+                    SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.DEFEATED, userID, iLostAmount);
                 }
                 else
                 {
-                    SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.LOSE, userID, sublime);
+                    SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.LOSE, userID, iLostAmount);
                 }
             }
             else
