@@ -273,8 +273,7 @@ public class GlobalManager : MonoBehaviour
                 using System.IO.TextReader file = new System.IO.StreamReader(Application.dataPath + "/e.txt");
                 if (file != null)
                 {
-                    int fileRead = int.Parse(file.ReadLine());
-                    EventMatchesLimit = fileRead;
+                    EventMatchesLimit = int.Parse(file.ReadLine());
 
                     file.Close();
                 }
@@ -847,8 +846,7 @@ public class GlobalManager : MonoBehaviour
 
         foreach (var playerUserIdInRun in serverPlayersIDPlayingRound)
         {
-            string playerUserIdInRunId = playerUserIdInRun as string;
-            m_OnlineMatch.PlayersIDPlayingRound.Add(playerUserIdInRunId);
+            m_OnlineMatch.PlayersIDPlayingRound.Add(playerUserIdInRun as string);
         }
 
         Debug.Log("PlayerTurn=" + playerTurn);
@@ -904,19 +902,19 @@ public class GlobalManager : MonoBehaviour
 
         for(int i = 0; i < m_OnlineMatch.DealerCards.Count; i++)
         {
-            bool bCardIsNewOne = false;
+            bool bCardWasAlreadyDealt = false;
 
             for (int j = 0; j < lastDealerCards.Count; j++)
             {
                 if (m_OnlineMatch.DealerCards[i].Type == lastDealerCards[j].Type
                     && m_OnlineMatch.DealerCards[i].Suit == lastDealerCards[j].Suit)
                 {
-                    bCardIsNewOne = true;
+                    bCardWasAlreadyDealt = true;
                     break;
                 }
             }
 
-            if(bCardIsNewOne == false)
+            if(bCardWasAlreadyDealt == false)
             {
                 SBJB2TEEventsManager.Send(GameEvent.GameplayPlayerNotification, SBJB2TEPlayerNotification.ASSIGNED_CARD, m_OnlineMatch.NumberOfPlayersPlaying, i);
             }
@@ -959,8 +957,7 @@ public class GlobalManager : MonoBehaviour
             }
         }
 
-		string rankedWinnerId = _matchDataJSON.BaseData["rankedWinner"] as string;
-		m_OnlineMatch.RankedWinnerId = rankedWinnerId;
+        m_OnlineMatch.RankedWinnerId = _matchDataJSON.BaseData["rankedWinner"] as string;
 
         string playerInsuranceJSON = ((GSData)_matchDataJSON.BaseData["playerInsurance"]).JSON;
         if(!playerInsuranceJSON.Equals("{}"))
@@ -1029,19 +1026,19 @@ public class GlobalManager : MonoBehaviour
             List<Card> newCards = _bMainHand ? player.MainHand : player.SplittedHand;
             for (int i = 0; i < newCards.Count; i++)
             {
-                bool bCardIsNewOne = false;
+                bool bCardWasAlreadyDealt = false;
 
                 for (int j = 0; j < lastCards.Count; j++)
                 {
                     if (newCards[i].Type == lastCards[j].Type
                         && newCards[i].Suit == lastCards[j].Suit)
                     {
-                        bCardIsNewOne = true;
+                        bCardWasAlreadyDealt = true;
                         break;
                     }
                 }
 
-                if(bCardIsNewOne == false)
+                if(bCardWasAlreadyDealt == false)
                 {
                     if(player.ID.Equals(MyID)
                         && !_bMainHand

@@ -93,13 +93,13 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
         // Get Leaderboard code
         string _strLeaderboardId = System.Enum.GetName(typeof(SBJB2TELeaderboards), _kLeaderboard);
 
-        List<string> lbid = new List<string>();
-        lbid.Add(_strLeaderboardId);
+        List<string> leaderboardIds = new List<string>();
+        leaderboardIds.Add(_strLeaderboardId);
 
         if(GlobalManager.isLoaded
             && GS.Available
             && GS.Authenticated)
-        new LeaderboardsEntriesRequest().SetLeaderboards(lbid).SetPlayer(_userID).Send((response) => {
+        new LeaderboardsEntriesRequest().SetLeaderboards(leaderboardIds).SetPlayer(_userID).Send((response) => {
 
             int _rank = -1;
             string _strCountry = string.Empty;
@@ -116,9 +116,9 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
                         IDictionary<string, object> _rankJSON = (IDictionary<string, object>)_entries[0];
 
                         // Aqui hay que obtener ciertos parámetros de Entry para saber qué entrada se ha devuelto
-                        foreach(string _enKey in _rankJSON.Keys)
+                        foreach(string _entryKey in _rankJSON.Keys)
                         {
-                            switch(_enKey)
+                            switch(_entryKey)
                             {
                                 case "rank":
                                     if (int.TryParse(_rankJSON["rank"].ToString(), out _rank))
@@ -189,13 +189,13 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
             // GET Leaderboard data
             new AroundMeLeaderboardRequest().SetLeaderboardShortCode(_strLeaderboardId)
                 .SetDontErrorOnNotSocial(true)
-                .SetEntryCount((long)INTERNAL_ENTRIES_BY_PAGE)
+                .SetEntryCount(INTERNAL_ENTRIES_BY_PAGE)
                          .Send((response) => {
                              bool _areCharactersDisplayed = (!SBJB2TELeaderboards.SIMPLYBJ_LEADERBOARD.Equals(_kLeaderboard));
 
                              if (!response.HasErrors) {
                                  int _totalEntries = 0;
-                                 SBJB2TERankList _li = new SBJB2TERankList();
+                                 SBJB2TERankList _rankList = new SBJB2TERankList();
 
                                  if(SBJB2TELeaderboards.WINS_LEADERBOARD.Equals(_kLeaderboard)
                                     || SBJB2TELeaderboards.DEFEATS_LEADERBOARD.Equals(_kLeaderboard)
@@ -203,8 +203,8 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
                                    )
                                  {
                                      foreach (var _leaderboardEntry in response.Data) {
-                                         if(_li.PageEntries.Count < VISIBLE_ENTRIES_BY_PAGE)
-                                            _li.AddEntry(new SBJB2TERankEntry(_leaderboardEntry.UserId, 
+                                         if(_rankList.PageEntries.Count < VISIBLE_ENTRIES_BY_PAGE)
+                                            _rankList.AddEntry(new SBJB2TERankEntry(_leaderboardEntry.UserId, 
                                                     _leaderboardEntry.UserName, 
                                                     _leaderboardEntry.Country, 
                                                     _leaderboardEntry.Rank ?? 0L, 
@@ -218,14 +218,14 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
                                  }
 
                                  // HACK: Bug when ranking is empty -1 rank.. 
-                                 if(_li.PageEntries.Count > 0)
+                                 if(_rankList.PageEntries.Count > 0)
                                  {
-                                     m_lOffset = _li.PageEntries[0].Rank - 1L;
+                                     m_lOffset = _rankList.PageEntries[0].Rank - 1L;
                                  }
-                                 _li.IsThereLowerPage = (m_lOffset > 0L);
-                                 _li.IsThereUpperPage = (_totalEntries > _li.PageEntries.Count);
+                                 _rankList.IsThereLowerPage = (m_lOffset > 0L);
+                                 _rankList.IsThereUpperPage = (_totalEntries > _rankList.PageEntries.Count);
 
-                                 SBJB2TEEventsManager.Send(GameEvent.LeaderboardsGotRankListSuccess, response.LeaderboardShortCode, _li, _areCharactersDisplayed);
+                                 SBJB2TEEventsManager.Send(GameEvent.LeaderboardsGotRankListSuccess, response.LeaderboardShortCode, _rankList, _areCharactersDisplayed);
                                  Debug.Log("Your REQUEST_RANKED_" + _strCategory + " has been succesfully received with code: " + response.LeaderboardShortCode);
                              }
                              else {
@@ -252,14 +252,14 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
             new LeaderboardDataRequest()
                 .SetLeaderboardShortCode(_strLeaderboardId)
                 .SetDontErrorOnNotSocial(true)
-                .SetEntryCount((long)INTERNAL_ENTRIES_BY_PAGE)
+                .SetEntryCount(INTERNAL_ENTRIES_BY_PAGE)
                 .SetOffset(m_lOffset)
                 .Send((response) => {
                 bool _areCharactersDisplayed = (!SBJB2TELeaderboards.SIMPLYBJ_LEADERBOARD.Equals(_kLeaderboard));
 
                 if (!response.HasErrors) {
                     int _totalEntries = 0;
-                    SBJB2TERankList _li = new SBJB2TERankList();
+                    SBJB2TERankList _rankList = new SBJB2TERankList();
 
                     if(SBJB2TELeaderboards.WINS_LEADERBOARD.Equals(_kLeaderboard)
                        || SBJB2TELeaderboards.DEFEATS_LEADERBOARD.Equals(_kLeaderboard)
@@ -268,8 +268,8 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
                        )
                     {
                         foreach (var _leaderboardEntry in response.Data) {
-                            if(_li.PageEntries.Count < VISIBLE_ENTRIES_BY_PAGE)
-                                _li.AddEntry(new SBJB2TERankEntry(_leaderboardEntry.UserId, 
+                            if(_rankList.PageEntries.Count < VISIBLE_ENTRIES_BY_PAGE)
+                                _rankList.AddEntry(new SBJB2TERankEntry(_leaderboardEntry.UserId, 
                                         _leaderboardEntry.UserName, 
                                         _leaderboardEntry.Country, 
                                         _leaderboardEntry.Rank ?? 0L, 
@@ -283,14 +283,14 @@ public class LeaderboardsGSImplementation : ILeaderboardsImplementation
                     }
 
                     // HACK: Bug when ranking is empty -1 rank.. 
-                    if(_li.PageEntries.Count > 0)
+                    if(_rankList.PageEntries.Count > 0)
                     {
-                        m_lOffset = _li.PageEntries[0].Rank - 1L;
+                        m_lOffset = _rankList.PageEntries[0].Rank - 1L;
 
-                        _li.IsThereLowerPage = (m_lOffset > 0L);
-                        _li.IsThereUpperPage = (_totalEntries > _li.PageEntries.Count);
+                        _rankList.IsThereLowerPage = (m_lOffset > 0L);
+                        _rankList.IsThereUpperPage = (_totalEntries > _rankList.PageEntries.Count);
                         
-                        SBJB2TEEventsManager.Send(GameEvent.LeaderboardsGotRankListSuccess, response.LeaderboardShortCode, _li, _areCharactersDisplayed);
+                        SBJB2TEEventsManager.Send(GameEvent.LeaderboardsGotRankListSuccess, response.LeaderboardShortCode, _rankList, _areCharactersDisplayed);
                     }
                     else
                     {

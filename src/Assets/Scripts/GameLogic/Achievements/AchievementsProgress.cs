@@ -158,9 +158,9 @@ public class AchievementsProgress
     {
         bool bIsSegmentCompleted = true;
 
-        foreach (bool completedCountrie in _completedCountries)
+        foreach (bool completedCountry in _completedCountries)
         {
-            if (completedCountrie)
+            if (completedCountry)
                 continue;
             else
             { 

@@ -251,7 +251,7 @@ public static class SBJB2TEUtils
     /// </summary>
     public static float ConvertRGBToFloat(int _iColorValue)
     {
-        return (float)((float)_iColorValue / (float)255);
+        return _iColorValue / 255f;
     }
 
     /// <summary>
@@ -504,23 +504,23 @@ public static class SBJB2TEUtils
     public static void PlaceCardsGO(ref List<GameObject> _TargetCards, int _iDisplayedCards, float offsetX = 0.0f)
     {
         float fOffsetX = 40.0f;
-        float iXPos = -(fOffsetX) * (_iDisplayedCards / 2) + (_iDisplayedCards % 2 == 0 ? fOffsetX / 2.0f : 0);
+        float fXPos = -(fOffsetX) * (_iDisplayedCards / 2) + (_iDisplayedCards % 2 == 0 ? fOffsetX / 2.0f : 0);
 
         for (int i = 0; i < _iDisplayedCards; i++)
         {
-            GameObject Card = _TargetCards[i];
-            RectTransform rect = Card.GetComponent<RectTransform>();
+            GameObject cardGO = _TargetCards[i];
+            RectTransform rect = cardGO.GetComponent<RectTransform>();
 
-            rect.anchoredPosition = new Vector2(offsetX + iXPos, rect.anchoredPosition.y);
+            rect.anchoredPosition = new Vector2(offsetX + fXPos, rect.anchoredPosition.y);
 
-            iXPos += fOffsetX;
+            fXPos += fOffsetX;
         }
     }
 
     ///<summary>
     /// This method adds a total under the selected cards
     ///</summary>
-    public static void PlaceCardsTotalGO(ref GameObject _TargetTotal, ref List<GameObject> _TargetCards, ref Text _TargetTotalText, int _iDisplayedCards, string _iHandValue, bool isAtRight = true)
+    public static void PlaceCardsTotalGO(ref GameObject _TargetTotal, ref List<GameObject> _TargetCards, ref Text _TargetTotalText, int _iDisplayedCards, string _sHandValue, bool isAtRight = true)
     {
         if (_TargetCards.Count > 0 && _iDisplayedCards > 0)
         {
@@ -558,7 +558,7 @@ public static class SBJB2TEUtils
 
             if (GlobalManager.isLoaded)
             {
-                _TargetTotalText.text = _iHandValue;
+                _TargetTotalText.text = _sHandValue;
             }
 
         }
@@ -760,14 +760,14 @@ public static class SBJB2TEUtils
     public static SBJB2TECharacters GetRandomCharacter()
     {
         string[] charsInEnum = System.Enum.GetNames(typeof(SBJB2TECharacters));
-        int CharToUse = -1;
+        int iCharToUse = -1;
 
         do
         {
-            CharToUse = Random.Range(0, charsInEnum.Length);
-        } while ("TOTAL_CHARACTERS".Equals(charsInEnum[CharToUse]));
+            iCharToUse = Random.Range(0, charsInEnum.Length);
+        } while ("TOTAL_CHARACTERS".Equals(charsInEnum[iCharToUse]));
 
-        return (SBJB2TECharacters)CharToUse;
+        return (SBJB2TECharacters)iCharToUse;
     }
 
     public static SBJB2TEAchievements GetRandomAchievement()
@@ -817,9 +817,7 @@ public static class SBJB2TEUtils
     /// </summary>
     public static int GetCoinValue( SBJB2TECoinType _type )
     {
-        int i = (int)_type;
-        string coin = CoinNames[i];
-        return int.Parse( coin.Substring( 1 ) );
+        return int.Parse( CoinNames[(int)_type].Substring( 1 ) );
     }
 
     /// <summary>

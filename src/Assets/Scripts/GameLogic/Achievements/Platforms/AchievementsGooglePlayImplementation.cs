@@ -7,12 +7,10 @@ public class AchievementsGooglePlayImplementation : IAchievementsImplementation
 {
 	#region Constructors
 	/////////////////////////////////////////////////////////////////////////////
-	#region Constructors
 
 	public AchievementsGooglePlayImplementation()
 	{
 	}
-	#endregion
 	#endregion
 
 	#region Override Methods

@@ -8,11 +8,9 @@ public class AchievementsSteamImplementation : IAchievementsImplementation
 {
 	#region Constructors
 	/////////////////////////////////////////////////////////////////////////////
-	#region Constructors
 	public AchievementsSteamImplementation()
 	{
 	}
-	#endregion
 	#endregion
 
 	#region Override Methods
