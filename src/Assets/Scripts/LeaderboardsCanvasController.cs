@@ -131,21 +131,21 @@ public class LeaderboardsCanvasController : MonoBehaviour
 	
 	private void CleanCells()
 	{
-		for (int i = FirstDynamicCellReference.transform.parent.transform.childCount-1; i >= 0; i--)
+		for (int i = FirstDynamicCellReference.transform.parent.childCount-1; i >= 0; i--)
 		{
-			GameObject cell = FirstDynamicCellReference.transform.parent.transform.GetChild(i).gameObject;
+			GameObject cell = FirstDynamicCellReference.transform.parent.GetChild(i).gameObject;
 			
-			if (!cell.gameObject.Equals(FirstDynamicCellReference.gameObject))
+			if (!cell.Equals(FirstDynamicCellReference))
 			{
 				Destroy(cell);
 			}
 		}
 		
-		for (int i = FirstConstantCellReference.transform.parent.transform.childCount-1; i >= 0; i--)
+		for (int i = FirstConstantCellReference.transform.parent.childCount-1; i >= 0; i--)
 		{
-			GameObject cell = FirstConstantCellReference.transform.parent.transform.GetChild(i).gameObject;
+			GameObject cell = FirstConstantCellReference.transform.parent.GetChild(i).gameObject;
 			
-			if (!cell.gameObject.Equals(FirstConstantCellReference.gameObject) && !cell.gameObject.Equals(FirstDynamicCellReference.transform.parent.parent.gameObject))
+			if (!cell.Equals(FirstConstantCellReference) && !cell.Equals(FirstDynamicCellReference.transform.parent.parent.gameObject))
 			{
 				Destroy(cell);
 			}
@@ -478,12 +478,12 @@ public class LeaderboardsCanvasController : MonoBehaviour
 		}
 	}
 	
-	private void FillRow(int __iRowNumber, long _rank, string _sUserName, string _sCountry, int _iTotalScore, bool _bIsMyScore = false, int[] _vScoreByChar = null)
+	private void FillRow(int _iRowNumber, long _rank, string _sUserName, string _sCountry, int _iTotalScore, bool _bIsMyScore = false, int[] _vScoreByChar = null)
 	{
 		bool _areCharactersDisplayed = _vScoreByChar != null;
 		RectTransform firstCellRt = FirstConstantCellReference.GetComponent<RectTransform>();
 		float col1posX = firstCellRt.anchoredPosition.x;
-		float rowPosY = firstCellRt.anchoredPosition.y - firstCellRt.rect.height * __iRowNumber;
+		float rowPosY = firstCellRt.anchoredPosition.y - firstCellRt.rect.height * _iRowNumber;
 		float width = firstCellRt.rect.width;
 		
 		GameObject _cell = null;
@@ -492,7 +492,7 @@ public class LeaderboardsCanvasController : MonoBehaviour
 		
 		int iCellIndex = 0;
 		
-		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : (__iRowNumber % 2 == 0 ? EvenHeaderInstance : OddHeaderInstance), _areCharactersDisplayed, __iRowNumber, iCellIndex++);
+		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : (_iRowNumber % 2 == 0 ? EvenHeaderInstance : OddHeaderInstance), _areCharactersDisplayed, _iRowNumber, iCellIndex++);
 		for (int i = 0; i < _cell.transform.childCount; i++)
 		{
 			_text = _cell.transform.GetChild(i).gameObject.GetComponent<Text>();
@@ -505,7 +505,7 @@ public class LeaderboardsCanvasController : MonoBehaviour
 				_text.gameObject.SetActive(false);
 			}
 		}
-		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( __iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, __iRowNumber, iCellIndex++);
+		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( _iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, _iRowNumber, iCellIndex++);
 		if (_bIsMyScore)
 		{
 			for (int i = 0; i < _cell.transform.childCount; i++)
@@ -529,7 +529,7 @@ public class LeaderboardsCanvasController : MonoBehaviour
 				_text.text = _sUserName;
 			}
 		}
-		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( __iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, __iRowNumber, iCellIndex++);
+		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( _iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, _iRowNumber, iCellIndex++);
 		if (_bIsMyScore)
 		{
 			for (int i = 0; i < _cell.transform.childCount; i++)
@@ -568,11 +568,11 @@ public class LeaderboardsCanvasController : MonoBehaviour
 				Image _img = _text_GameObject.AddComponent<Image>();
 				_img.sprite = _sp;
 				_img.SetNativeSize();
-				Debug.Log("Replaced text " + _sCountry + " by sprite " + _sp.name + " on " + __iRowNumber + " row.");
+				Debug.Log("Replaced text " + _sCountry + " by sprite " + _sp.name + " on " + _iRowNumber + " row.");
 			}
 		}
 		
-		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( __iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, __iRowNumber, iCellIndex++);
+		_cell = CreateConstantCell(_bIsMyScore ? MyCellInstance : ( _iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance), _areCharactersDisplayed, _iRowNumber, iCellIndex++);
 		if (_bIsMyScore)
 		{
 			for (int i = 0; i < _cell.transform.childCount; i++)
@@ -603,12 +603,12 @@ public class LeaderboardsCanvasController : MonoBehaviour
 			_rT.sizeDelta = new Vector2(width * _vScoreByChar.Length, _rT.rect.height);
 			firstCellRt = FirstDynamicCellReference.GetComponent<RectTransform>();
 			col1posX = firstCellRt.anchoredPosition.x;
-			rowPosY = firstCellRt.anchoredPosition.y - firstCellRt.rect.height * __iRowNumber;
+			rowPosY = firstCellRt.anchoredPosition.y - firstCellRt.rect.height * _iRowNumber;
 			width = firstCellRt.rect.width;
 			
 			foreach (int _iScore in _vScoreByChar)
 			{
-				_cell = Instantiate(_bIsMyScore ? MyCellInstance : ( __iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance));
+				_cell = Instantiate(_bIsMyScore ? MyCellInstance : ( _iRowNumber % 2 == 0 ? EvenCellInstance : OddCellInstance));
 				_cell.transform.SetParent(FirstDynamicCellReference.transform.parent);
 				_rT = _cell.GetComponent<RectTransform>();
 				_rT.anchorMin = firstCellRt.anchorMin;

@@ -64,12 +64,12 @@ public class OptionsMenu : MonoBehaviour
                 continue;
             if (PlatformUtils.IsBuildTarget(SBJB2TESupportedPlatforms.WEBGL))
             {
-                if (child.name.Contains("Resolution") == true || child.name.Contains("FullScreen") == true || child.name.Contains("ResetProgress") == true)
+                if (child.name.Contains("Resolution") || child.name.Contains("FullScreen") || child.name.Contains("ResetProgress"))
                     Destroy(child.gameObject);
             }
             else if (PlatformUtils.IsBuildTarget(SBJB2TESupportedPlatforms.STANDALONE))
             {
-                if (child.name.Contains("Reset") == true)
+                if (child.name.Contains("Reset"))
                     Destroy(child.gameObject);
 			}
         }
@@ -204,7 +204,7 @@ public class OptionsMenu : MonoBehaviour
                     break;
                 case "Group_FullScreen":
                     AcceptImageGO.SetActive(isControllerEnabled);
-                    if (isControllerEnabled == true)
+                    if (isControllerEnabled)
                         AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualShow();
                     else
                         AcceptImageGO.GetComponentInChildren<FixButtonIconRenderer>(true).ManualHide();
@@ -519,10 +519,10 @@ public class OptionsMenu : MonoBehaviour
 
 	private void OnChangedLanguage()
 	{
-		string languageCode = GlobalManager.Instance.SupportedLanguages[m_currentLanguageIndex].Key;
-		string languageName = GlobalManager.Instance.SupportedLanguages[m_currentLanguageIndex].Value;
+		string languageName = GlobalManager.Instance.SupportedLanguages[m_currentLanguageIndex].Key;
+		string languageCode = GlobalManager.Instance.SupportedLanguages[m_currentLanguageIndex].Value;
 
-		switch (languageCode)
+		switch (languageName)
 		{
 			case "English":
 				FlagImage.sprite = ResourcesManager.Instance.GetSprite("flag_usa_big");
@@ -563,9 +563,9 @@ public class OptionsMenu : MonoBehaviour
 		}
 
 
-		GlobalManager.Instance.Settings.SetCurrentLanguageAndCodeName(languageCode, languageName);
+		GlobalManager.Instance.Settings.SetCurrentLanguageAndCodeName(languageName, languageCode);
 
-		Debug.Log("<b>[OptionsMenu] OnLanguageChange. New language: " + languageCode + " with code " + languageName + "</b>");
+		Debug.Log("<b>[OptionsMenu] OnLanguageChange. New language: " + languageName + " with code " + languageCode + "</b>");
 	}
 
 	//Volume
@@ -732,7 +732,7 @@ public class OptionsMenu : MonoBehaviour
 
 	public void BackMainMenu()
 	{
-		if (m_isDirty == true)
+		if (m_isDirty)
 		{
 			GlobalManager.Instance.ShowPopupWindow("ASK_RETURN_TO_OPTIONS_MESSAGE", OnMenuButtonPopup, true, true);
 		}

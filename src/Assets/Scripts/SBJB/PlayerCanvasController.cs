@@ -398,7 +398,7 @@ public class PlayerCanvasController : MonoBehaviour {
 
 		// Play the taunt animation only if it corresponds to my player
 		if (m_MyPlayer.ID.Equals(playerId)) {
-			PlayAnimation("taunt", 0.75f, 3, "idle1");
+			PlayAnimation("taunt", 0.75f, PLAYER_ANIMATION_LOOPS, "idle1");
 			return true;
 		}
 		return false;
@@ -818,20 +818,20 @@ public class PlayerCanvasController : MonoBehaviour {
 					if (TweenManager.isLoaded) {
 						TweenManager.Instance.PlayStampAnimation(InsuranceImage.gameObject);
 						NotificationText.text = "Insurance";
-						TweenManager.Instance.PlayStampAnimation(NotificationGO.gameObject);
+						TweenManager.Instance.PlayStampAnimation(NotificationGO);
 					}
 					
 				}
 					break;
 				case SBJB2TEPlayerNotification.BLACKJACK: {
-					PlayAnimation("blackjack", 0.75f, 3, "idle" + Random.Range(1, 4));
+					PlayAnimation("blackjack", 0.75f, PLAYER_ANIMATION_LOOPS, "idle" + Random.Range(1, 4));
 					int soundNumber = UnityEngine.Random.Range(1, 3);
 					SoundManager.Instance.PlaySound(ArenaManager.Instance.SoundSource, ResourcesManager.Instance.GetAudio("SFX_Voice_Blackjack_" + soundNumber), false, false);
 
 					if (TweenManager.isLoaded) {
 						TweenManager.Instance.PlayStampAnimation(BlackjackImage.gameObject);
 						NotificationText.text = "Blackjack";
-						TweenManager.Instance.PlayStampAnimation(NotificationGO.gameObject);
+						TweenManager.Instance.PlayStampAnimation(NotificationGO);
 					}
 					
 					if (GlobalManager.isLoaded && GlobalManager.Instance.SavedGameData != null &&
@@ -854,7 +854,7 @@ public class PlayerCanvasController : MonoBehaviour {
 
 					if (TweenManager.isLoaded) {
 						NotificationText.text = LocalizationManager.GetTermTranslation("PLAYER_NOTIFICATION_DEFEATED");
-						TweenManager.Instance.PlayStampAnimation(NotificationGO.gameObject);
+						TweenManager.Instance.PlayStampAnimation(NotificationGO);
 					}
 					
 				}
@@ -930,7 +930,7 @@ public class PlayerCanvasController : MonoBehaviour {
 				case SBJB2TEPlayerNotification.WIN: {
 					SoundManager.Instance.PlaySound(ArenaManager.Instance.SoundSource, ResourcesManager.Instance.GetAudio("SFX_Win"), false, false);
 					
-					PlayAnimation("win", 0.75f, 3, "idle" + Random.Range(1, 4));
+					PlayAnimation("win", 0.75f, PLAYER_ANIMATION_LOOPS, "idle" + Random.Range(1, 4));
 					
 					if( _vParams.Length > 2 ) {
 						int iEarnedCoins = (int) _vParams[2];
@@ -983,7 +983,7 @@ public class PlayerCanvasController : MonoBehaviour {
 				case SBJB2TEPlayerNotification.LOSE: {
 					SoundManager.Instance.PlaySound(ArenaManager.Instance.SoundSource, ResourcesManager.Instance.GetAudio("SFX_Lose"), false, false);
 					
-					PlayAnimation("defeat", 0.75f, 3, "idle" + Random.Range(1, 4));
+					PlayAnimation("defeat", 0.75f, PLAYER_ANIMATION_LOOPS, "idle" + Random.Range(1, 4));
 					
 					if( _vParams.Length > 2 ) {
 						int iLostCoins = (int) _vParams[2];
@@ -1025,18 +1025,15 @@ public class PlayerCanvasController : MonoBehaviour {
 		SBJB2TEUtils.PlaceCardsGO (ref CardsA, m_MyPlayer.TotalCardsInMainHand, m_fDealPositionX);
 		SBJB2TEUtils.PlaceCardsGO (ref CardsB, m_MyPlayer.TotalCardsInSplittedHand, m_fDealPositionX);
 
-		GameObject totalGO = null;
-		List<GameObject> cardsA = null;
-		Text totalText = null;
-		totalGO = TotalAGO;
-		cardsA = CardsA;
-		totalText = TotalAText;
-		SBJB2TEUtils.PlaceCardsTotalGO(ref totalGO, ref cardsA, ref totalText, m_MyPlayer.TotalCardsInMainHand, m_MyPlayer.GetHandValue(true).ToString(), gameObject.name.Contains("Left"));
+		GameObject totalGO = TotalAGO;
+		List<GameObject> cards = CardsA;
+		Text totalText = TotalAText;
+		SBJB2TEUtils.PlaceCardsTotalGO(ref totalGO, ref cards, ref totalText, m_MyPlayer.TotalCardsInMainHand, m_MyPlayer.GetHandValue(true).ToString(), gameObject.name.Contains("Left"));
 		if (m_MyPlayer.TotalCardsInSplittedHand > 0) {
 			totalGO = TotalBGO;
-			cardsA = CardsB;
+			cards = CardsB;
 			totalText = TotalBText;
-			SBJB2TEUtils.PlaceCardsTotalGO(ref totalGO, ref cardsA, ref totalText, m_MyPlayer.TotalCardsInSplittedHand, m_MyPlayer.GetHandValue(false).ToString(), gameObject.name.Contains("Left"));
+			SBJB2TEUtils.PlaceCardsTotalGO(ref totalGO, ref cards, ref totalText, m_MyPlayer.TotalCardsInSplittedHand, m_MyPlayer.GetHandValue(false).ToString(), gameObject.name.Contains("Left"));
 		}
 
 		if (m_MyPlayer.IsMainHandActive) {

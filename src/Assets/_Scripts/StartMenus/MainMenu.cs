@@ -436,7 +436,7 @@ public class MainMenu : MonoBehaviour
 		for ( int i = 0; i < mainGroupButtons.transform.childCount; i++ )
 		{
 			go = mainGroupButtons.transform.GetChild(i).gameObject;
-			if ( IsSupportedButton (go.gameObject) && go.activeSelf )
+			if ( IsSupportedButton (go) && go.activeSelf )
 			{
 				mainButtons.Add ( go.GetComponentInChildren<Button>() );
 			}
@@ -446,7 +446,7 @@ public class MainMenu : MonoBehaviour
 		{
 			go = modesGroupButtons.transform.GetChild(i).gameObject;
 			
-			if ( IsSupportedButton (go.gameObject) && go.activeSelf )
+			if ( IsSupportedButton (go) && go.activeSelf )
 			{
 				modesButtons.Add ( go.GetComponentInChildren<Button>() );
 			}
@@ -456,7 +456,7 @@ public class MainMenu : MonoBehaviour
 		{
 			go = socialGroupButtons.transform.GetChild(i).gameObject;
 			
-			if ( IsSupportedButton (go.gameObject) && go.activeSelf )
+			if ( IsSupportedButton (go) && go.activeSelf )
 			{
 				socialButtons.Add ( go.GetComponentInChildren<Button>() );
 			}
@@ -517,13 +517,13 @@ public class MainMenu : MonoBehaviour
         return true;
     }
 
-	private void ActivateMobileBackground( Button[] _gameObject )
+	private void ActivateMobileBackground( Button[] _buttons )
 	{
-		for ( int i = 0; i < _gameObject.Length; i++ )
+		for ( int i = 0; i < _buttons.Length; i++ )
 		{
-			if (_gameObject[i] != null && _gameObject[i].GetComponent<Image>() != null)
+			if (_buttons[i] != null && _buttons[i].GetComponent<Image>() != null)
 			{
-				_gameObject[i].GetComponent<Image>().enabled = true;
+				_buttons[i].GetComponent<Image>().enabled = true;
 			}
 		}
 	}
