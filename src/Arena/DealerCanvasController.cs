@@ -16,8 +16,8 @@ public class DealerCanvasController : MonoBehaviour {
     private Image BlackjackImage;
     private GameObject CardsParentGO;
     private List<GameObject> CardsGO;
-    private float m_bTimeFromLastBlink;
-    private float m_bMaxTimeWithoutBlink;
+    private float m_fTimeFromLastBlink;
+    private float m_fMaxTimeWithoutBlink;
     private Tweener m_currentDealAnimation;
     private bool m_bFirstRun = true;
 
@@ -50,20 +50,20 @@ public class DealerCanvasController : MonoBehaviour {
             CharacterAnimation.AddSprites("idle_look", Resources.LoadAll<Sprite>("Characters/dealer/dealer_idle_look"));
             CharacterAnimation.AddSprites("deal_loop", Resources.LoadAll<Sprite>("Characters/dealer/dealer_loop"));
             CharacterAnimation.AddSprites("deal_once", Resources.LoadAll<Sprite>("Characters/dealer/dealer_once"));
-            m_bMaxTimeWithoutBlink = 1.75f;
-            PlayAnimation("idle_look", m_bMaxTimeWithoutBlink, 0, "idle");
-            m_bMaxTimeWithoutBlink *= 2f;
-            SBJB2TEEventsManager.AddListener(GameEvent.NewRound, new SBJB2TEEventsManager.Callback(OnNewRound), false);
-            SBJB2TEEventsManager.AddListener(GameEvent.GameplayPlayerNotification, new SBJB2TEEventsManager.Callback(OnPlayerNotification), false);
+            m_fMaxTimeWithoutBlink = 1.75f;
+            PlayAnimation("idle_look", m_fMaxTimeWithoutBlink, 0, "idle");
+            m_fMaxTimeWithoutBlink *= 2f;
+            SBJB2TEEventsManager.AddListener(GameEvent.NewRound, OnNewRound, false);
+            SBJB2TEEventsManager.AddListener(GameEvent.GameplayPlayerNotification, OnPlayerNotification, false);
             Reset();
             m_bFirstRun = false;
             return;
         }
 
-        m_bTimeFromLastBlink += Time.deltaTime;
-        if (m_bTimeFromLastBlink > m_bMaxTimeWithoutBlink) {
-            m_bMaxTimeWithoutBlink = Random.Range(2f, 8f);
-            m_bTimeFromLastBlink = 0f;
+        m_fTimeFromLastBlink += Time.deltaTime;
+        if (m_fTimeFromLastBlink > m_fMaxTimeWithoutBlink) {
+            m_fMaxTimeWithoutBlink = Random.Range(2f, 8f);
+            m_fTimeFromLastBlink = 0f;
             if (CharacterAnimation.CurrentAnimation == null || string.Empty.Equals(CharacterAnimation.CurrentAnimation)) {
                 PlayAnimation("idle_blink", 0.5f, 0, "idle");
             }
@@ -153,8 +153,8 @@ public class DealerCanvasController : MonoBehaviour {
     }
 
     private void OnDestroy() {
-        SBJB2TEEventsManager.RemoveListener(GameEvent.NewRound, new SBJB2TEEventsManager.Callback(OnNewRound));
-        SBJB2TEEventsManager.RemoveListener(GameEvent.GameplayPlayerNotification, new SBJB2TEEventsManager.Callback(OnPlayerNotification));
+        SBJB2TEEventsManager.RemoveListener(GameEvent.NewRound, OnNewRound);
+        SBJB2TEEventsManager.RemoveListener(GameEvent.GameplayPlayerNotification, OnPlayerNotification);
     }
 
     public void OnInitDealAnimation(GameObject _LastAssignedGO) {

@@ -28,7 +28,7 @@ public class EventModeEndingMenu : MonoBehaviour
 
         if (SoundManager.Instance.IsInitialized)
         {
-            m_EventEndingSoundSource = SoundManager.Instance.CreateSoundSource("[EventModeEndingSounds]", 3, null);
+            m_EventEndingSoundSource = SoundManager.Instance.CreateSoundSource("[EventModeEndingSounds]", SoundLayer.UI, null);
         }
 
     }

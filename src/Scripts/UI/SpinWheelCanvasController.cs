@@ -99,7 +99,7 @@ public class SpinWheelCanvasController : MonoBehaviour
         myTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         myTexture.Apply();
 
-        Vector3[] rewardedReferencesInWordCoordinates = new Vector3[]
+        Vector3[] rewardedReferencesInWorldCoordinates = new Vector3[]
         {
         RewardReference.transform.TransformPoint(Vector3.zero),
         RewardReference.transform.TransformPoint(new Vector3(rewardReferenceTransform2D.rect.xMax, rewardReferenceTransform2D.rect.yMax, 0)),
@@ -112,9 +112,9 @@ public class SpinWheelCanvasController : MonoBehaviour
         {
             SpinWheelItem spinWheelItemByColor = WheelItemsByColor[i];
             
-            for(int rr = 0; rr < rewardedReferencesInWordCoordinates.Length; rr++)
+            for(int rr = 0; rr < rewardedReferencesInWorldCoordinates.Length; rr++)
             {
-                Color pixelColor = myTexture.GetPixel((int)rewardedReferencesInWordCoordinates[rr].x, (int)rewardedReferencesInWordCoordinates[rr].y);
+                Color pixelColor = myTexture.GetPixel((int)rewardedReferencesInWorldCoordinates[rr].x, (int)rewardedReferencesInWorldCoordinates[rr].y);
                 Debug.Log("SpinWheelItem.Color:" + spinWheelItemByColor.Color + " VS PixelColor:" + pixelColor);
                 if ((spinWheelItemByColor.Color.r - ColorSafetyFactor < pixelColor.r && pixelColor.r < spinWheelItemByColor.Color.r + ColorSafetyFactor)
                     && (spinWheelItemByColor.Color.g - ColorSafetyFactor < pixelColor.g && pixelColor.g < spinWheelItemByColor.Color.g + ColorSafetyFactor)

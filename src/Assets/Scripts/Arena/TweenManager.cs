@@ -24,7 +24,7 @@ public class TweenManager : MonoBehaviour {
 	public bool LateralDisplayIsVisualFeedback;
 	public string LateralDisplaySFX;
 	public string LateralDisplayTermKey = "OVERLAY_NOTIFICATION_ROUNDS_LEFT";
-	// Sockpuppets
+	// Panel
 	public float LateralDisplayInitialPosX = -600.0f;
 	public float LateralDisplayTargetPosX = 100.0f;
 	public Ease LateralDisplayEase = Ease.Linear;
@@ -327,12 +327,12 @@ public class TweenManager : MonoBehaviour {
 			SoundManager.Instance.PlaySound(ArenaManager.Instance.SoundSource, ResourcesManager.Instance.GetAudio(SpinWheelRewardCoinsSFX), false, false);
 		}
 
-		Text EndMatchText = _labelGO.GetComponent<Text>();
+		Text rewardCoinsText = _labelGO.GetComponent<Text>();
 
 		// Label FadeIn
 		if (SBJB2TELocalizationParamsManager.isLoaded) {
 			string strRewardCoinsText = LocalizationManager.GetTermTranslation (SpinWheelRewardCoinsTermKey);
-			EndMatchText.text = strRewardCoinsText.Replace ("{REWARD_COINS}", _iRewardCoins.ToString ());
+			rewardCoinsText.text = strRewardCoinsText.Replace ("{REWARD_COINS}", _iRewardCoins.ToString ());
 		}
 
 		// Muestro y hago grow del label
@@ -475,16 +475,16 @@ public class TweenManager : MonoBehaviour {
 	public void PlayLeanAnimation (GameObject _targetGO) {
 
 		RectTransform rectTransform = _targetGO.GetComponent<RectTransform> ();
-		Vector3 anchoredPosition = Vector3.zero;
+		Vector3 rotation = Vector3.zero;
 
 		if (rectTransform.rotation.x > 0) {
-			anchoredPosition.x = 0;
+			rotation.x = 0;
 		} else {
-			anchoredPosition.x = 75;
+			rotation.x = 75;
 		}
 
 		// Animación
-		_targetGO.GetComponent<RectTransform>().DORotate (anchoredPosition, 0.5f, RotateMode.Fast);
+		_targetGO.GetComponent<RectTransform>().DORotate (rotation, 0.5f, RotateMode.Fast);
 	}
 
 	public Sequence PlayWarningTextAnimation (Text _targetText, string _strTextKey) {
@@ -521,10 +521,10 @@ public class TweenManager : MonoBehaviour {
 		if (!forward) {
 			angle *= -1; 
 		}
-		Vector3 targetAnchoredPosition = new Vector3 (0, 0, angle);
+		Vector3 targetRotation = new Vector3 (0, 0, angle);
 
 		// Wheel Spin
-		_targetGO.GetComponent<RectTransform>().DORotate (targetAnchoredPosition, SpinWheelDuration, RotateMode.LocalAxisAdd).SetEase (SpinWheelEase).OnComplete(_callback);
+		_targetGO.GetComponent<RectTransform>().DORotate (targetRotation, SpinWheelDuration, RotateMode.LocalAxisAdd).SetEase (SpinWheelEase).OnComplete(_callback);
 
 		// Arrow animation
 		RectTransform arrowTransform = _arrow.GetComponent<RectTransform> ();

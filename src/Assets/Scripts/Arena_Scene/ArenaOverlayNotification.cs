@@ -95,10 +95,10 @@ public class ArenaOverlayNotification : MonoBehaviour {
 		Text userMessage = _labelGO.GetComponent<Text>();
 		
 		userMessage.text = LocalizationManager.GetTermTranslation("OVERLAY_NOTIFICATION_ROUND") + " " + _iNumRound.ToString();
-		if((SBJB2TEMatchType.SINGLE_PLAYER.Equals(GlobalManager.Instance.CurrentMatch.MatchType) == true)
-		|| (SBJB2TEMatchType.WORLD_CHAMPIONSHIP.Equals(GlobalManager.Instance.CurrentMatch.MatchType) == true)) {
+		if((SBJB2TEMatchType.SINGLE_PLAYER.Equals(GlobalManager.Instance.CurrentMatch.MatchType))
+		|| (SBJB2TEMatchType.WORLD_CHAMPIONSHIP.Equals(GlobalManager.Instance.CurrentMatch.MatchType))) {
 			
-			if((GlobalManager.isLoaded == true) && (_iNumRound < GlobalManager.Instance.RoundMax)) {
+			if(GlobalManager.isLoaded && (_iNumRound < GlobalManager.Instance.RoundMax)) {
 				userMessage.text += " / " + GlobalManager.Instance.RoundMax;
 			}
 			else if(_iNumRound == GlobalManager.Instance.RoundMax) {
@@ -330,9 +330,9 @@ public class ArenaOverlayNotification : MonoBehaviour {
 
 	public void SpinWheelEarnedCoinsAnimation(GameObject _labelGO, GameObject _veilGO, int _iEarnedCoins, TweenCallback _callback) {
 		Text userMessage = _labelGO.GetComponent<Text>();
-		if (SBJB2TELocalizationParamsManager.isLoaded == true) {
-			string noRoundsMsg = I2.Loc.LocalizationManager.GetTermTranslation("OVERLAY_NOTIFICATION_EARNED_COINS");
-			userMessage.text = noRoundsMsg.Replace("{EARNED_COINS}", _iEarnedCoins.ToString());
+		if (SBJB2TELocalizationParamsManager.isLoaded) {
+			string earnedCoinsMsg = I2.Loc.LocalizationManager.GetTermTranslation("OVERLAY_NOTIFICATION_EARNED_COINS");
+			userMessage.text = earnedCoinsMsg.Replace("{EARNED_COINS}", _iEarnedCoins.ToString());
 		}
 		
 		// Text Section.

@@ -9,10 +9,6 @@ public class ChatWindow : MonoBehaviour {
 
 		public Button SendButton;
 	
-		public ChatWindow() {
-		
-		}
-
 		// Use this for initialization
 		void Start () {
 		

@@ -55,9 +55,9 @@ public class ControllerInfo
 			return false;
 		}
 		
-		string currentControllerFromParam = this.Name.ToLower();
+		string currentControllerName = this.Name.ToLower();
 		string controllerNameFromParam = _controllerName.ToLower();
-		return currentControllerFromParam.Contains (controllerNameFromParam);
+		return currentControllerName.Contains (controllerNameFromParam);
 	}
 
 	public override string ToString ()

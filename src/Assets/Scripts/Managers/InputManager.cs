@@ -99,7 +99,7 @@ public class InputManager : MonoBehaviour
         {
             instance = this;
 
-            DontDestroyOnLoad(this.gameObject);
+            DontDestroyOnLoad(gameObject);
         }
         else
         {
@@ -237,7 +237,7 @@ public class InputManager : MonoBehaviour
 
     private void LateUpdate()
     {
-        bool bUpReleased = false, bDownReleased = false, bRightReleased = false, bLeftReleased = false;
+        bool bUpPressed = false, bDownPressed = false, bRightPressed = false, bLeftPressed = false;
         //Get status of axis Hand Control
 
         float vertical = GetVertical();
@@ -245,12 +245,12 @@ public class InputManager : MonoBehaviour
         {
             if (vertical > DirectionalSensitivity)
             {
-                bUpReleased = true;
+                bUpPressed = true;
                 m_fOldVerticalInput = vertical;
             }
             else if (vertical < (DirectionalSensitivity * -1))
             {
-                bDownReleased = true;
+                bDownPressed = true;
                 m_fOldVerticalInput = vertical;
             }
         }
@@ -260,45 +260,45 @@ public class InputManager : MonoBehaviour
         {
             if (horizontal > DirectionalSensitivity)
             {
-                bRightReleased = true;
+                bRightPressed = true;
                 m_fOldHorizontalInput = horizontal;
             }
             else if (horizontal < (DirectionalSensitivity * -1))
             {
-                bLeftReleased = true;
+                bLeftPressed = true;
                 m_fOldHorizontalInput = horizontal;
             }
         }
 
-        if (bUpReleased && bRightReleased) // Up Right
+        if (bUpPressed && bRightPressed) // Up Right
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedUpRight);
         }
-        else if (bRightReleased && bDownReleased) // Right Down
+        else if (bRightPressed && bDownPressed) // Right Down
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedRightDown);
         }
-        else if (bDownReleased && bLeftReleased) // Down Left
+        else if (bDownPressed && bLeftPressed) // Down Left
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedDownLeft);
         }
-        else if (bLeftReleased && bUpReleased) // Left Up
+        else if (bLeftPressed && bUpPressed) // Left Up
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedLeftUp);
         }
-        else if (bUpReleased) // Up
+        else if (bUpPressed) // Up
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedUp);
         }
-        else if (bRightReleased) // Right
+        else if (bRightPressed) // Right
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedRight);
         }
-        else if (bDownReleased) // Down
+        else if (bDownPressed) // Down
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedDown);
         }
-        else if (bLeftReleased) // Left
+        else if (bLeftPressed) // Left
         {
             SBJB2TEEventsManager.Send(GameEvent.PressedLeft);
         }
@@ -408,7 +408,7 @@ public class InputManager : MonoBehaviour
 #if UNITY_EDITOR || UNITY_PS4
             if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended)
             {
-                @OnDrop(Input.GetTouch(0).position);
+                OnDrop(Input.GetTouch(0).position);
             }
             else if (!Input.GetMouseButton(0))
             {
@@ -419,7 +419,7 @@ public class InputManager : MonoBehaviour
             {
                 if (Input.GetTouch(0).phase == TouchPhase.Ended)
                 {
-                    @OnDrop(Input.GetTouch(0).position);
+                    OnDrop(Input.GetTouch(0).position);
                 }
             }
 #endif

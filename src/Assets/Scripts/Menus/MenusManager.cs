@@ -71,7 +71,7 @@ public class MenusManager : MonoBehaviour {
        _kCurrentObject.SetActive( false );
     }
 
-    if( !CrossFader.GetComponent<CrossFadeController>().FadeOutOnStart ){
+    if( !CrossFader.FadeOutOnStart ){
       CrossFader.FadeOut();
     }
 

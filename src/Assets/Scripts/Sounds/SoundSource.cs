@@ -86,7 +86,7 @@ public class SoundSource : MonoBehaviour
 			{
 				AudioSource tmpAudioSource = gameObject.AddComponent<AudioSource>();
                 tmpAudioSource.spread = m_Spread;
-                tmpAudioSource.rolloffMode = this.m_RolloffMode;
+                tmpAudioSource.rolloffMode = m_RolloffMode;
                 tmpAudioSource.minDistance = m_MinDistance;
                 tmpAudioSource.maxDistance = m_MaxDistance;
                 if (GlobalManager.isLoaded)
@@ -197,12 +197,12 @@ public class SoundSource : MonoBehaviour
         }
     }
 
-	public void PlaySoundWithSettings(AudioClip _audioCLip, ulong _uDelay, float _fPitch, 
+	public void PlaySoundWithSettings(AudioClip _audioClip, ulong _uDelay, float _fPitch, 
 		float _fVolume, int _iPriority, bool _bLoop, bool _bIsMusic)
 	{
-		if(_audioCLip != null)
+		if(_audioClip != null)
 		{
-            SetSoundInChannel(_audioCLip, _uDelay, _fPitch, _fVolume, _iPriority, _bLoop, _bIsMusic);
+            SetSoundInChannel(_audioClip, _uDelay, _fPitch, _fVolume, _iPriority, _bLoop, _bIsMusic);
         }
 		else
 		{

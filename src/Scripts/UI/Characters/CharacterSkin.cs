@@ -30,7 +30,7 @@ public class CharacterSkin : MonoBehaviour
 				IsUnlocked = GlobalManager.Instance.SavedGameData.IsCharacterUnlocked(Character);
 			}
 			
-			Image[] images = base.gameObject.GetComponentsInChildren<Image>();
+			Image[] images = gameObject.GetComponentsInChildren<Image>();
 			for (int i = 0; i < images.Length; ++i)
 			{
 				if (images[i] != null && images[i].gameObject != null && images[i].name.Equals("Avatar"))
@@ -47,7 +47,7 @@ public class CharacterSkin : MonoBehaviour
 				}
 			}
 			
-			this.m_bFirstRun = false;
+			m_bFirstRun = false;
 		}
 	}
 	

@@ -34,7 +34,7 @@ public class CheatsGUI : MonoBehaviour
 	#region Functions
 	private void Awake()
 	{
-		DontDestroyOnLoad(base.gameObject);
+		DontDestroyOnLoad(gameObject);
 		
 		m_currentCoins = 1000;
 		m_currentCharacter = SBJB2TEUtils.GetRandomCharacter();
@@ -62,8 +62,7 @@ public class CheatsGUI : MonoBehaviour
 
 	private void Update()
 	{
-		if ((GlobalManager.isLoaded == false || (GlobalManager.isLoaded == true && GlobalManager.Instance.IsEditorOrVersionBeta == false)) ==
-		    true)
+		if (!GlobalManager.isLoaded || !GlobalManager.Instance.IsEditorOrVersionBeta)
 		{
 			return;
 		}
@@ -88,7 +87,7 @@ public class CheatsGUI : MonoBehaviour
 	
 	private void OnGUI() 
 	{
-		if ((GlobalManager.isLoaded == false || (GlobalManager.isLoaded == true && GlobalManager.Instance.IsEditorOrVersionBeta == false)) == true)
+		if (!GlobalManager.isLoaded || !GlobalManager.Instance.IsEditorOrVersionBeta)
 		{
 			return;
 		}
@@ -114,7 +113,7 @@ public class CheatsGUI : MonoBehaviour
 				{
 					OnGUIArenaManagerCheats();
 					
-					if (GlobalManager.Instance.CurrentMatch.IsOnline == true)
+					if (GlobalManager.Instance.CurrentMatch.IsOnline)
 					{
 						OnGUIOnlineCheats();
 					}
@@ -135,7 +134,7 @@ public class CheatsGUI : MonoBehaviour
 						OnGUIGamersNetworkManagerCheats();
 					}
 					
-					OnGUIGamerSparksCheats();
+					OnGUIGameSparksCheats();
 				}
 				GUILayout.Label(string.Empty);
 				if (GUILayout.Button("CLOSE CHEATS (KEY: D)"))
@@ -275,9 +274,9 @@ public class CheatsGUI : MonoBehaviour
 		}
 	}
 
-	private void OnGUIGamerSparksCheats ()
+	private void OnGUIGameSparksCheats ()
 	{
-		GUILayout.Label("GamerSparks");
+		GUILayout.Label("GameSparks");
 		if (GUILayout.Button("Reset", GUILayout.Height(30)))
 		{
 			GS.Reset();

@@ -13,7 +13,7 @@ public class CrossFadeController : MonoBehaviour
 	#region Functions
 	public void Awake()
 	{
-		m_Panel = base.gameObject.GetComponent<Image>();
+		m_Panel = gameObject.GetComponent<Image>();
 		if (m_Panel != null && m_Panel.canvasRenderer != null)
 		{
 			m_Panel.color = new Color(m_Panel.color.r, m_Panel.color.g, m_Panel.color.b, 1f);

@@ -157,8 +157,6 @@ public class StageSelectionMenu : MonoBehaviour
 
     private bool OnPressedUp(GameEvent gameEvent, object[] param)
     {
-        GameObject oldObjectButton = objectSelection;
-
         bool find = false;
         bool endSelection = false;
 
