@@ -1,4 +1,3 @@
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,7 +15,7 @@ namespace SBJB2TE.Host
             Transform t = root.transform;
 
             menus.pushButtonMenu = Menu("PushButtonMenu", t);
-            menus.mainMenu = BuildMainMenu(t, menus);
+            menus.mainMenu = BuildMainMenu(t);
             menus.playerSelectionMenu = BuildPlayerSelection(t);
             menus.singlePlayerMap = BuildSinglePlayerMap(t);
             menus.dialogSinglePlayer = BuildSinglePlayerDialog(t);
@@ -42,7 +41,7 @@ namespace SBJB2TE.Host
 
         static GameObject Menu(string name, Transform parent) => UI.Node(name, parent, 0, 0, false);
 
-        static GameObject BuildMainMenu(Transform parent, MenusManager menus)
+        static GameObject BuildMainMenu(Transform parent)
         {
             GameObject go = Menu("MainMenu", parent);
             MainMenu main = go.AddComponent<MainMenu>();

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static RuntimePlatform Platform = RuntimePlatform.WindowsPlayer;
         public static string ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        internal static string ActiveScene => s_ActiveScene;
         internal static bool IsLoadPending => s_PendingScene != null;
 
         // ---------------------------------------------------------------- frames
@@ -110,7 +109,7 @@ namespace UnityEngine
         // ---------------------------------------------------------------- input
 
         /// <summary>Keys pressed for the next frame (down in that frame, up after it).</summary>
-        public static void Press(params KeyCode[] keys) => Input.Queue(keys);
+        public static void Press(params KeyCode[] keys) => Input.QueueKeys(keys);
         /// <summary>Buttons of the input manager (e.g. "XBOX_ButtonA") pressed for the next frame.</summary>
         public static void PressButton(params string[] buttons) => Input.QueueButtons(buttons);
         /// <summary>An axis of the input manager (e.g. the pad's "XBOX360_ControllerDPadVertical") moved for the next frame.</summary>

@@ -32,7 +32,7 @@ namespace UnityEngine
         static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static string[] s_Joysticks = new string[0];
 
-        internal static void Queue(KeyCode[] keys) { foreach (KeyCode k in keys) s_QueuedKeys.Add(k); }
+        internal static void QueueKeys(KeyCode[] keys) { foreach (KeyCode k in keys) s_QueuedKeys.Add(k); }
         internal static void QueueButtons(string[] buttons) { foreach (string b in buttons) s_QueuedButtons.Add(b); }
         internal static void SetJoysticks(string[] names) => s_Joysticks = names ?? new string[0];
         internal static void QueueAxis(string axis, float value) => s_QueuedAxes[axis] = value;
