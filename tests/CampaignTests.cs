@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>The single-player campaign and the match against AI opponents: J6, J7, J8, J9, J11, J22.</summary>
+    /// <summary>The single-player campaign and the match against AI opponents.</summary>
     public class CampaignTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>J20 the cheats window of a beta build, J21 event mode.</summary>
+    /// <summary>The cheats window of a beta build, and event mode.</summary>
     public class CheatsEventModeTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>J16 leaderboards and J17 achievements.</summary>
+    /// <summary>Leaderboards and achievements.</summary>
     public class LeaderboardsAchievementsTests
     {
         static string Entry(int rank, string id, string name, int score) =>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>Online play over the GameSparks stand-in: J12 login, J13 matchmaking, J14 the online match, J15 chat and taunts.</summary>
+    /// <summary>Online play over the GameSparks stand-in: login, matchmaking, the online match, chat and taunts.</summary>
     public class OnlineTests
     {
         static void OpenOnlineMenu(Session session, int mode = 2)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>J4 options and localization, J5 credits.</summary>
+    /// <summary>Options and localization, and the credits.</summary>
     public class OptionsTests
     {
         static void OpenOptions(Session session)

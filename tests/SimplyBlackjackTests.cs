@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>J10 Simply Blackjack: the stage selection, play alone, the coin record, and the spin wheel when broke.</summary>
+    /// <summary>Simply Blackjack: the stage selection, play alone, the coin record, and the spin wheel when broke.</summary>
     public class SimplyBlackjackTests
     {
         [Fact]

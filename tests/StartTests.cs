@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SBJB2TE.Tests
 {
-    /// <summary>The start and the main menu: J1 start, J2 main menu, J3 popups, J18 input, J19 sound, J23 platform parts.</summary>
+    /// <summary>The start and the main menu: popups, input, sound and the platform parts.</summary>
     public class StartTests
     {
         static void SavedSettings(float music, float fx)
