@@ -274,8 +274,6 @@ public class GlobalManager : MonoBehaviour
                 if (file != null)
                 {
                     EventMatchesLimit = int.Parse(file.ReadLine());
-
-                    file.Close();
                 }
             }
             catch (System.Exception exc)

@@ -963,7 +963,6 @@ public class OfflineServer : MonoBehaviour
             }
         }
 
-
         tMatch.SetLocation(GlobalManager.Instance.MyLocation);
 
         return tMatch;
